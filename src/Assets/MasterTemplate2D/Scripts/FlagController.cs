@@ -1,0 +1,5 @@
+namespace SyvoNo.Triglav
+{
+	[System.Serializable]
+	public class FlagActionEvent : UnityEngine.Events.UnityEvent<FlagControllerActionType> { }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+  public class FlagAction_RecordClearMirrorRoom : MonoBehaviour {
+    public void doRecord (FlagControllerActionType actionsType) {
+      CharacterRecordData.doIncClearMirrorRoom ();
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+  public class FlagAction_RecordLunaticKilling : MonoBehaviour {
+    public void doRecord () {
+      CharacterRecordData.doIncLunaticKill ();
+    }
+  }
+}

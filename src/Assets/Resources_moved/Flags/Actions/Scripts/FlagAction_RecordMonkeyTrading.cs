@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+  public class FlagAction_RecordMonkeyTrading : MonoBehaviour {
+    public void doRecord (FlagControllerActionType actionsType) {
+      CharacterRecordData.doIncMonkeyTrading ();
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+  public class FlagAction_RecordOnTopOfTriglav : MonoBehaviour {
+    public void doRecord (FlagControllerActionType actionsType) {
+      CharacterRecordData.doRecordOnTopOfTriglav ();
+    }
+  }
+}

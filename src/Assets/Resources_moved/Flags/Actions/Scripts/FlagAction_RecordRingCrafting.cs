@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+  public class FlagAction_RecordRingCrafting : MonoBehaviour {
+    public void doRecord (FlagControllerActionType actionsType) {
+      CharacterRecordData.doIncCraftRing ();
+    }
+  }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav
+{
+    public class GameServiceManager
+    {
+        public GameServiceManager()
+        {
+        }
+    } /* class */
+} /* namespace */

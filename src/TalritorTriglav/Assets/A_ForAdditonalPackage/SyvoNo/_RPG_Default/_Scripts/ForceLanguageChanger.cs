@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+namespace SyvoNo.Triglav{
+	public class ForceLanguageChanger : MonoBehaviour {
+		
+	}
+	
+}
