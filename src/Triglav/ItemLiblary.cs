@@ -107,7 +107,7 @@ namespace SyvoNo.Triglav
         /// <returns></returns>
         public static int getItemSortPriority(ItemType itemType)
         {
-            return ItemLiblary.itemTipeSortDic[itemType.itemTypeMask(ItemType.NoStorage)];
+            return ItemLiblary.itemTipeSortDic[CommonHelper.itemTypeMask(itemType, ItemType.NoStorage)];
         }
 
 
@@ -202,12 +202,12 @@ namespace SyvoNo.Triglav
 
             if (string.IsNullOrEmpty(itemData.baseItemID))
             {
-                if (itemData.itemType.checkItemType(ItemType.Puppet))
+                if (CommonHelper.checkItemType(itemData.itemType, ItemType.Puppet))
                 {
                     baseItemIDRequest = puppetCommonBaseCommonItemID;
                     ret = true;
                 }
-                else if (itemData.itemType.checkItemType(ItemType.Ring))
+                else if (CommonHelper.checkItemType(itemData.itemType, ItemType.Ring))
                 {
                     baseItemIDRequest = ringCommonBaseCommonItemID;
                     ret = true;
@@ -266,7 +266,7 @@ namespace SyvoNo.Triglav
                 string dispName = string.Empty;
                 try
                 {
-                    dispName = splits[4].trimStartEndDoublequote();
+                    dispName = CommonHelper.trimStartEndDoublequote(splits[4]);
                 }
                 catch
                 {

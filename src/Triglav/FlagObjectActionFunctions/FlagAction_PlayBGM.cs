@@ -99,6 +99,7 @@ namespace SyvoNo.Triglav
 						break;
 				}
 				exitQueued = false;
+				if( !cancelExitQueue && selectedIndex >= 0 ) inactionProc();
 				cancelExitQueue = false;
 			}
 		}

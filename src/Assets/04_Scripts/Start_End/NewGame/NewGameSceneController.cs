@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
-using Stores.DataStore;
 using SyvoNo.Triglav;
 using UnityEngine.SceneManagement;
 

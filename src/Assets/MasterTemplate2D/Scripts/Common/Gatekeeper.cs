@@ -561,7 +561,7 @@ namespace SyvoNo.Triglav
             var cm = 0;
             foreach (var characterSummary in cts.characters.Values)
             {
-              if (l == 0)
+              if (str10[cm] == null)
               {
                 str10[cm] = characterSummary.lastUpdateDataVersion;
               }

@@ -8,7 +8,7 @@ namespace SyvoNo.Triglav
   {
     public string patchID;
     public string version;
-    public FlagController.FlagDataSet[] list;
+    public FlagController_FlagDataSet[] list;
   }
   public class Patcher : MonoBehaviour
   {

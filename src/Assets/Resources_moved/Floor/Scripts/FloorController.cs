@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Universe;
+using PlayerClass = SyvoNo.Triglav.Universe.PlayerClass;
 
 namespace SyvoNo.Triglav {
   public class FloorController : MonoBehaviour {
@@ -46,7 +46,7 @@ namespace SyvoNo.Triglav {
           var coroutine = loadPlayer (playerClass);
           yield return StartCoroutine (coroutine);
           player = coroutine.Current as Transform;
-          Universe.Universe.currentPlayerClass = playerClass;
+          Universe.currentPlayerClass = playerClass;
           isBoot = true;
         }
 
@@ -89,7 +89,7 @@ namespace SyvoNo.Triglav {
     }
 
     private IEnumerator loadPlayer (PlayerClass playerClass) {
-      var rr = Resources.LoadAsync<GameObject> (Universe.Universe.playerPrefabName (playerClass));
+      var rr = Resources.LoadAsync<GameObject> (Universe.playerPrefabName (playerClass));
       while (!rr.isDone) {
         yield return null;
       }

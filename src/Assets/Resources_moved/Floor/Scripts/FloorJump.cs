@@ -13,7 +13,7 @@ namespace SyvoNo.Triglav {
     }
 
     public void doFloorJumpAction () {
-      Universe.Universe.GlobalStartCoroutine (FloorController.instance.loadFloor (Universe.Universe.currentPlayerClass, floorName, entryIndex));
+      Universe.GlobalStartCoroutine (FloorController.instance.loadFloor (Universe.currentPlayerClass, floorName, entryIndex));
     }
   }
 }

@@ -275,7 +275,7 @@ namespace SyvoNo.Triglav
         //----------------------------------------------------
         public void onQuit()
         {
-            SystemRoot.deadToQuit();
+            UIExitDialogController.deadToQuit();
         }
 
         void doRestartPlay(CharacterSaveData csd)

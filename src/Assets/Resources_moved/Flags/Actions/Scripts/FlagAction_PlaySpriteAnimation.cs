@@ -8,7 +8,7 @@ namespace SyvoNo.Triglav {
       if (target != null && target.Length > 0) {
         foreach (var item in target) {
           if (item != null) {
-            item.isPause = true;
+            item.isPause = false;
           }
         }
       }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Universe;
+using PlayerClass = SyvoNo.Triglav.Universe.PlayerClass;
 
 namespace SyvoNo.Triglav {
   public class FlagAction_SwitchActionByPlayerClass : FlagSetBase {

@@ -82,7 +82,7 @@ public class CommonHelper : UnityEngine.Object {
 
 
 
-	static public int getPlayerLayerMask(int mask)
+	static public int getPlayerLayerMask(int mask = 0)
 	{
 		mask |= (1 << getPlayerLayer());
 		return mask;	
@@ -99,7 +99,7 @@ public class CommonHelper : UnityEngine.Object {
 
 
 
-	static public int getCharacterLayerMask(int mask)
+	static public int getCharacterLayerMask(int mask = 0)
 	{
 		mask |= (1 << getCharacterLayer());
 		return mask;
@@ -126,7 +126,7 @@ public class CommonHelper : UnityEngine.Object {
 	
 	
 	
-	static public int getWallLayerMask(int mask)
+	static public int getWallLayerMask(int mask = 0)
 	{
 		mask |= (1 << LayerMask.NameToLayer("Wall"));
 		mask |= (1 << LayerMask.NameToLayer("DynamicWall"));

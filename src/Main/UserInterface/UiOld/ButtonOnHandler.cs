@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+namespace SyvoNo.Triglav
+{
+    public delegate void ButtonOnHandler(Button button);
+}
