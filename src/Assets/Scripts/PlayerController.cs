@@ -236,7 +236,7 @@ namespace SyvoNo.Triglav
             var anim = GetComponent<CharacterAnimationController>();
             anim.attackKeyFrame -= onAttackKeyFrame;
             anim.attackLastFrame -= onAttackLastFrame;
-            stats.vitality.chargeOnChangeDispatcher.addCallbackWithSenddata(GetInstanceID(), onChangeVitalityCharge);
+            stats.vitality.chargeOnChangeDispatcher.removeCallbackWithSenddata(GetInstanceID());
             Judgement.OnReflectKillingEvent -= OnReflectKillingEvent;
             Judgement.OnJudgeEvent -= OnJudgementJudgeEvent;
             var healB = UIRoot.instance.HealButton;

@@ -41,7 +41,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool OverlapPoint(Vector2 point) { return Physics2D.Overlaps(this, point, Vector2.zero, true, 0f); }
+		public bool OverlapPoint(Vector2 point) { return Physics2D.Contains(this, point); }
 
 		// World-space shape: centre and half extents (a circle has half = (r, r)).
 		internal void Shape(out Vector2 center, out Vector2 half, out bool circle)
@@ -210,7 +210,7 @@ namespace UnityEngine
 		{
 			var res = new List<Collider2D>();
 			foreach (var c in Colliders())
-				if (InMask(c, mask) && Overlaps(c, p, half, circle, 0f)) res.Add(c);
+				if (InMask(c, mask) && Overlaps(Place(c), p, half, circle, 0f)) res.Add(c);
 			return res.ToArray();
 		}
 
@@ -223,9 +223,10 @@ namespace UnityEngine
 			foreach (var c in Colliders())
 			{
 				if (!InMask(c, mask)) continue;
+				var pc = Place(c);
 				float t; Vector2 n;
-				if (Overlaps(c, origin, half, true, 0f)) { t = 0f; n = -dir; }
-				else if (!Sweep(origin, dir, distance, half, true, c, out t, out n)) continue;
+				if (Overlaps(pc, origin, half, true, 0f)) { t = 0f; n = -dir; }
+				else if (!Sweep(origin, dir, distance, half, true, pc, out t, out n)) continue;
 				Vector2 centroid = origin + dir * t;
 				res.Add(new RaycastHit2D { collider = c, centroid = centroid, point = centroid - n * radius, normal = n, distance = t,
 					fraction = float.IsInfinity(distance) ? 0f : (distance > 0f ? t / distance : 0f) });
@@ -249,12 +250,22 @@ namespace UnityEngine
 			return res;
 		}
 
-		// Does collider c overlap the shape (centre p, half extents, circle or box), allowing a gap of tol?
-		internal static bool Overlaps(Collider2D c, Vector2 p, Vector2 half, bool circle, float tol)
+		// A collider with its body and world shape, taken once per step or query.
+		sealed class Placed { internal Collider2D c; internal Rigidbody2D rb; internal Vector2 center, half; internal bool circle; }
+
+		static Placed Place(Collider2D c)
 		{
-			Vector2 cc, ch; bool cCircle;
-			c.Shape(out cc, out ch, out cCircle);
-			return Overlaps(cc, ch, cCircle, p, half, circle, tol);
+			var p = new Placed { c = c, rb = c.attachedRigidbody };
+			c.Shape(out p.center, out p.half, out p.circle);
+			return p;
+		}
+
+		internal static bool Contains(Collider2D c, Vector2 point) { return Overlaps(Place(c), point, Vector2.zero, true, 0f); }
+
+		// Does the placed collider overlap the shape (centre, half extents, circle or box), allowing a gap of tol?
+		static bool Overlaps(Placed c, Vector2 p, Vector2 half, bool circle, float tol)
+		{
+			return Overlaps(c.center, c.half, c.circle, p, half, circle, tol);
 		}
 
 		static bool Overlaps(Vector2 ac, Vector2 ah, bool aCircle, Vector2 bc, Vector2 bh, bool bCircle, float tol)
@@ -271,10 +282,9 @@ namespace UnityEngine
 
 		// Sweeps a shape (half extents, circle or box) from o along unit dir up to maxDist against collider c.
 		// Returns the travel to first contact and c's surface normal there.
-		static bool Sweep(Vector2 o, Vector2 dir, float maxDist, Vector2 half, bool circle, Collider2D c, out float t, out Vector2 n)
+		static bool Sweep(Vector2 o, Vector2 dir, float maxDist, Vector2 half, bool circle, Placed c, out float t, out Vector2 n)
 		{
-			Vector2 cc, ch; bool cCircle;
-			c.Shape(out cc, out ch, out cCircle);
+			Vector2 cc = c.center, ch = c.half; bool cCircle = c.circle;
 			t = 0f; n = Vector2.zero;
 			if (circle && cCircle)
 			{
@@ -306,13 +316,11 @@ namespace UnityEngine
 		}
 
 		// Direction from b towards a (how a is pushed out of b), and a point on a facing b.
-		static void ContactOf(Collider2D a, Collider2D b, out Vector2 normal, out Vector2 point)
+		static void ContactOf(Placed a, Placed b, out Vector2 normal, out Vector2 point)
 		{
-			Vector2 ac, ah, bc, bh; bool aCircle, bCircle;
-			a.Shape(out ac, out ah, out aCircle);
-			b.Shape(out bc, out bh, out bCircle);
+			Vector2 ac = a.center, ah = a.half, bc = b.center, bh = b.half; bool aCircle = a.circle;
 			Vector2 d = ac - bc;
-			if (aCircle && bCircle) normal = d.sqrMagnitude > 0f ? d.normalized : Vector2.up;
+			if (aCircle && b.circle) normal = d.sqrMagnitude > 0f ? d.normalized : Vector2.up;
 			else
 			{
 				Vector2 H = ah + bh;
@@ -344,7 +352,7 @@ namespace UnityEngine
 		internal static void Simulate(float dt)
 		{
 			var bodies = new List<Rigidbody2D>();
-			var cols = Colliders(bodies);
+			var placed = Colliders(bodies).ConvertAll(Place);
 
 			foreach (var rb in bodies)
 			{
@@ -358,15 +366,15 @@ namespace UnityEngine
 				Vector2 from = rb.position;
 				Vector2 disp = rb.hasTarget ? rb.target - from : rb.velocity * dt;
 				rb.hasTarget = false;
-				if (rb.bodyType == RigidbodyType2D.Dynamic) disp = Block(rb, disp, cols, true);
-				if (disp != Vector2.zero) rb.position = from + disp;
+				if (rb.bodyType == RigidbodyType2D.Dynamic) disp = Block(rb, disp, placed, true);
+				if (disp != Vector2.zero) { rb.position = from + disp; Shift(rb, disp, placed); }
 			}
 
 			// Pairs in contact now. Unity's rules: at least one side has a body (not the same body);
 			// a trigger pair needs any body, a collision pair a dynamic one. Exits go first.
 			var now = new Dictionary<(Collider2D, Collider2D), Touching>(new RefEq());
-			var moving = new List<Collider2D>(); var fixedCols = new List<Collider2D>();
-			foreach (var c in cols) (c.attachedRigidbody != null ? moving : fixedCols).Add(c);
+			var moving = new List<Placed>(); var fixedCols = new List<Placed>();
+			foreach (var p in placed) (p.rb != null ? moving : fixedCols).Add(p);
 			for (int i = 0; i < moving.Count; i++)
 			{
 				for (int j = i + 1; j < moving.Count; j++) Pair(moving[i], moving[j], now);
@@ -382,35 +390,38 @@ namespace UnityEngine
 				Send(kv.Key.Item1, kv.Key.Item2, kv.Value.trigger, old.TryGetValue(kv.Key, out t) && t.Equals(kv.Value) ? "Stay" : "Enter");
 		}
 
-		static void Pair(Collider2D a, Collider2D b, Dictionary<(Collider2D, Collider2D), Touching> now)
+		static void Shift(Rigidbody2D rb, Vector2 d, List<Placed> placed)
 		{
-			Rigidbody2D ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
+			foreach (var p in placed) if (ReferenceEquals(p.rb, rb)) p.center += d;
+		}
+
+		static void Pair(Placed pa, Placed pb, Dictionary<(Collider2D, Collider2D), Touching> now)
+		{
+			Collider2D a = pa.c, b = pb.c;
+			Rigidbody2D ra = pa.rb, rbb = pb.rb;
 			if (ra != null && ReferenceEquals(ra, rbb)) return;
 			bool trigger = a.isTrigger || b.isTrigger;
 			if (!trigger && !((ra != null && ra.bodyType == RigidbodyType2D.Dynamic) || (rbb != null && rbb.bodyType == RigidbodyType2D.Dynamic))) return;
-			Vector2 bc, bh; bool bCircle;
-			b.Shape(out bc, out bh, out bCircle);
-			if (!Overlaps(a, bc, bh, bCircle, trigger ? 0f : contactOffset)) return;
+			if (!Overlaps(pa.center, pa.half, pa.circle, pb.center, pb.half, pb.circle, trigger ? 0f : contactOffset)) return;
 			if (a.GetInstanceID() > b.GetInstanceID()) { var s = a; a = b; b = s; }
 			now[(a, b)] = new Touching { trigger = trigger, ga = a.generation, gb = b.generation };
 		}
 
 		// How far a dynamic body gets along disp before its solid colliders meet another solid collider;
 		// the rest slides along the surface once. Velocity into the surface is dropped.
-		static Vector2 Block(Rigidbody2D rb, Vector2 disp, List<Collider2D> cols, bool slide)
+		static Vector2 Block(Rigidbody2D rb, Vector2 disp, List<Placed> placed, bool slide)
 		{
 			float len = disp.magnitude;
 			if (len <= 0f) return disp;
 			Vector2 dir = disp / len;
 			float best = len; Vector2 bestN = Vector2.zero;
-			foreach (var own in cols)
+			foreach (var own in placed)
 			{
-				if (own.isTrigger || !ReferenceEquals(own.attachedRigidbody, rb)) continue;
-				Vector2 oc, oh; bool oCircle;
-				own.Shape(out oc, out oh, out oCircle);
-				foreach (var other in cols)
+				if (own.c.isTrigger || !ReferenceEquals(own.rb, rb)) continue;
+				Vector2 oc = own.center, oh = own.half; bool oCircle = own.circle;
+				foreach (var other in placed)
 				{
-					if (other.isTrigger || ReferenceEquals(other.attachedRigidbody, rb)) continue;
+					if (other.c.isTrigger || ReferenceEquals(other.rb, rb)) continue;
 					float t; Vector2 n;
 					if (Overlaps(other, oc, oh, oCircle, 0f))
 					{
@@ -430,10 +441,9 @@ namespace UnityEngine
 			Vector2 rest = disp - dir * best;
 			rest -= bestN * Vector2.Dot(rest, bestN);
 			if (rest.sqrMagnitude <= 0f) return moved;
-			var z = rb.position;
-			rb.position = z + moved;
-			var more = Block(rb, rest, cols, false);
-			rb.position = z;
+			Shift(rb, moved, placed);
+			var more = Block(rb, rest, placed, false);
+			Shift(rb, -moved, placed);
 			return moved + more;
 		}
 
@@ -457,7 +467,7 @@ namespace UnityEngine
 			col.rigidbody = other.attachedRigidbody;
 			col.otherRigidbody = self.attachedRigidbody;
 			Vector2 n, p;
-			ContactOf(self, other, out n, out p);
+			ContactOf(Place(self), Place(other), out n, out p);
 			col.contacts = new[] { new ContactPoint2D { point = p, normal = n, collider = other, otherCollider = self } };
 			Vector2 v1 = col.rigidbody != null ? col.rigidbody.velocity : Vector2.zero, v2 = col.otherRigidbody != null ? col.otherRigidbody.velocity : Vector2.zero;
 			col.relativeVelocity = v1 - v2;

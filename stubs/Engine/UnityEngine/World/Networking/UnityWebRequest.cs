@@ -87,7 +87,7 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			op = new UnityWebRequestAsyncOperation { webRequest = this };
-			cts = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
+			cts = new CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 100));   // 0: HttpClient's usual 100 s
 			var msg = new HttpRequestMessage(new HttpMethod(method ?? "GET"), StandIn.MapUrl(url));
 			if (body != null)
 			{
@@ -96,7 +96,9 @@ namespace UnityEngine.Networking
 			}
 			var token = cts.Token;
 			task = Task.Run(() => client.SendAsync(msg, token));
-			StandIn.pendingOps.Add(() => { Poll(); return op.isDone; });
+			// The frame loop runs faster than real time, so the answer is awaited at the end of this frame:
+			// to the game the network takes no time, and runs stay deterministic.
+			StandIn.pendingOps.Add(() => { try { task.Wait(); } catch (AggregateException) { } Poll(); return true; });
 			return op;
 		}
 
@@ -107,7 +109,7 @@ namespace UnityEngine.Networking
 			if (task.IsFaulted || task.IsCanceled)
 			{
 				result = Result.ConnectionError;
-				error = task.IsCanceled ? (cts.IsCancellationRequested && timeout > 0 ? "Request timeout" : "Request aborted") : "Cannot connect to destination host";
+				error = task.IsCanceled ? (disposed ? "Request aborted" : "Request timeout") : "Cannot connect to destination host";
 			}
 			else
 			{
@@ -124,8 +126,10 @@ namespace UnityEngine.Networking
 			op.Complete();
 		}
 
+		bool disposed;
 		public void Dispose()
 		{
+			disposed = true;
 			if (cts != null && !task.IsCompleted) cts.Cancel();
 		}
 	}
