@@ -53,11 +53,36 @@ namespace SyvoNo.Triglav.Example
 		public static bool Tap(GameObject go)
 		{
 			if (!CanTouch(go)) return false;
-			var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
-			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-			foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-			foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+			var data = Pointer(go);
+			foreach (var h in Handlers<IPointerDownHandler>(go)) h.OnPointerDown(data);
+			foreach (var h in Handlers<IPointerUpHandler>(go)) h.OnPointerUp(data);
+			foreach (var h in Handlers<IPointerClickHandler>(go)) h.OnPointerClick(data);
 			return true;
+		}
+
+		// A long press: pointer down, the frames of the hold, pointer up (no click: the hold is what is wanted).
+		public static bool Hold(GameObject go, float seconds)
+		{
+			if (!CanTouch(go)) return false;
+			var data = Pointer(go);
+			foreach (var h in Handlers<IPointerDownHandler>(go)) h.OnPointerDown(data);
+			StandIn.RunSeconds(seconds);
+			foreach (var h in Handlers<IPointerUpHandler>(go)) h.OnPointerUp(data);
+			return true;
+		}
+
+		static PointerEventData Pointer(GameObject go)
+		{
+			return new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
+		}
+
+		// The event system reaches only enabled behaviours.
+		static List<T> Handlers<T>(GameObject go)
+		{
+			var list = new List<T>();
+			foreach (var h in go.GetComponents<T>())
+				if (!(h is Behaviour b) || b.isActiveAndEnabled) list.Add(h);
+			return list;
 		}
 
 		public static bool Tap(Component c) { return Tap(c.gameObject); }

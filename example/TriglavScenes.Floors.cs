@@ -20,13 +20,14 @@ namespace SyvoNo.Triglav.Example
 			else BuildMinimalFloor(floorName);
 		}
 
-		// A StageRoot with two entries (0 at the centre, 1 below it) and the surrounding walls.
+		// A StageRoot with two entries (0 at the centre, 1 below it), the surrounding walls and a jump back to floor01.
 		public static StageRoot BuildMinimalFloor(string floorName)
 		{
 			var stage = MakeStageRoot(floorName);
 			MakePlayerEntry(stage, new Vector2(0f, 0f), CharacterAnimationController.DirectionState.Down);
 			MakePlayerEntry(stage, new Vector2(0f, -200f), CharacterAnimationController.DirectionState.Up);
 			MakeWalls(stage.gameObject, Floor01HalfSize);
+			MakeFloorJump(stage.gameObject, Floor01Jump, new Vector2(120f, 24f), "floor01", 1);
 			return stage;
 		}
 
@@ -55,9 +56,11 @@ namespace SyvoNo.Triglav.Example
 		public static StageRoot MakeStageRoot(string floorName)
 		{
 			var go = new GameObject(floorName);
+			go.SetActive(false);   // Awake after the fields are in (as in a loaded scene), also when made at run time
 			var stage = Add<StageRoot>(go);
 			stage.itemDropper = MakeItemDropper("mob", 50f);
 			stage.markerTray = Child(go, "MarkerTray").transform;
+			go.SetActive(true);
 			return stage;
 		}
 
@@ -92,6 +95,7 @@ namespace SyvoNo.Triglav.Example
 		public static EnemyController MakeEnemy(GameObject parent, string name, Vector2 position, bool isBoss = false)
 		{
 			var go = Child(parent, name, position);
+			go.SetActive(false);   // Awake after the fields are in (as in a loaded scene), also when made at run time
 			go.tag = "Enemy";
 			go.layer = LayerMask.NameToLayer("Character");
 			var enemy = Add<EnemyController>(go);
@@ -107,6 +111,7 @@ namespace SyvoNo.Triglav.Example
 			Add<AIPath>(go);
 			go.AddComponent<CircleCollider2D>().radius = 10f;
 			if (isBoss) Add<CustomItemDropperForBoss>(go).itemDropper = MakeItemDropper("boss");
+			go.SetActive(true);
 			return enemy;
 		}
 

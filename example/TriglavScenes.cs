@@ -152,6 +152,40 @@ namespace SyvoNo.Triglav.Example
 			go.AddComponent<CircleCollider2D>().radius = 12f;
 		}
 
+		// An enemy's missile (EnemyController.missilePrefab, MissileTurret): a kinematic body with a trigger, and the
+		// four direction views DirectionPrefabBase switches.
+		public static GameObject MakeMissilePrefab(string name = "Missile", float damage = 5f)
+		{
+			var go = Template(name);
+			var missile = Add<MissileController>(go);
+			missile.damageSet = new DamageBase { damageLow = damage, damageHigh = damage };
+			for (int d = 0; d < missile.directionPrefabs.Length; d++)
+			{
+				var view = Child(go, ((CharacterAnimationController.DirectionState)d).ToString());
+				view.AddComponent<SpriteRenderer>().sprite = BlankSprite(name, 8, 8);
+				missile.directionPrefabs[d] = view;
+			}
+			go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+			var col = go.AddComponent<CircleCollider2D>();
+			col.radius = 4f;
+			col.isTrigger = true;
+			return go;
+		}
+
+		// An enemy's mine (EnemyController.minePrefab): a trigger that hurts the player.
+		public static GameObject MakeMinePrefab(string name = "Mine", float damage = 10f, float mineTime = 3f)
+		{
+			var go = Template(name);
+			var mine = Add<MineController>(go);
+			mine.damageSet = new DamageBase { damageLow = damage, damageHigh = damage };
+			mine.mineTime = mineTime;
+			go.AddComponent<SpriteRenderer>().sprite = BlankSprite(name, 16, 16);
+			var col = go.AddComponent<CircleCollider2D>();
+			col.radius = 12f;
+			col.isTrigger = true;
+			return go;
+		}
+
 		// ---- characters' animations
 
 		// One SpriteAnimation child per state (used for all four directions); "Idle" of a player and "Attack" of an
@@ -253,7 +287,7 @@ namespace SyvoNo.Triglav.Example
 				if (t.Assembly == engine) break;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) continue;
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					var ft = f.FieldType;
 					var v = f.GetValue(obj);
@@ -287,7 +321,7 @@ namespace SyvoNo.Triglav.Example
 		{
 			if (!t.IsClass || t.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
 			if (t == typeof(string) || t.IsArray || t.ContainsGenericParameters) return false;
-			return t.IsSerializable || typeof(UnityEventBase).IsAssignableFrom(t);
+			return t.IsDefined(typeof(SerializableAttribute), false) || typeof(UnityEventBase).IsAssignableFrom(t);
 		}
 
 		static bool IsSerializableElement(Type t)

@@ -49,6 +49,7 @@ namespace SyvoNo.Triglav
         public void doClose()
         {
             isOpen = false;
+            if (PlayerController.instance != null && shopper != null) PlayerController.instance.unselectTarget(shopper.gameObject);
             shopper = null;
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), false);
         }

@@ -52,6 +52,7 @@ namespace SyvoNo.Triglav
         public void doClose()
         {
             isOpen = false;
+            if (PlayerController.instance != null && storage != null) PlayerController.instance.unselectTarget(storage.gameObject);
             storage = null;
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), false);
         }
