@@ -110,7 +110,12 @@ namespace SyvoNo.Triglav.Example
 			Add<Seeker>(go);
 			Add<AIPath>(go);
 			go.AddComponent<CircleCollider2D>().radius = 10f;
-			if (isBoss) Add<CustomItemDropperForBoss>(go).itemDropper = MakeItemDropper("boss");
+			if (isBoss)
+			{
+				var dropper = Add<CustomItemDropperForBoss>(go);
+				dropper.itemDropper = MakeItemDropper("boss");
+				dropper.fixedItemID = "sword01_900";   // until its flag pattern matches
+			}
 			go.SetActive(true);
 			return enemy;
 		}

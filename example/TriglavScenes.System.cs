@@ -142,7 +142,7 @@ namespace SyvoNo.Triglav.Example
 			view.frame = MakeUI("Frame", go);
 			view.icon = MakeImage("Icon", view.frame);
 			view.icon.gameObject.AddComponent<Button>().onClick.AddListener(view.onTouch);
-			var popup = MakeUI("GoldPopup", go);
+			var popup = Template("GoldPopup", true);   // a prefab: its clone is active when doGoldPopup looks for its Text
 			MakeText("Text", popup);
 			popup.SetActive(false);
 			view.goldPopupTemp = popup;

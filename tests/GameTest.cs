@@ -27,15 +27,25 @@ namespace SyvoNo.Triglav.Tests
 		}
 
 		// The game's static fields as a new process has them: cleared, then set again by their initialisers.
-		static void ResetGameStatics()
+		protected static void ResetGameStatics()
 		{
 			foreach (var type in typeof(Universe).Assembly.GetTypes())
 			{
 				if (type.IsGenericTypeDefinition) continue;
 				foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				type.TypeInitializer?.Invoke(null, null);
+				if (type.TypeInitializer != null) RunTypeInitializer(type);
 			}
+		}
+
+		// The runtime runs a type initializer once (reflection's Invoke no longer runs it again): call it from IL.
+		static void RunTypeInitializer(Type type)
+		{
+			var dm = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+			var il = dm.GetILGenerator();
+			il.Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+			il.Emit(System.Reflection.Emit.OpCodes.Ret);
+			((Action)dm.CreateDelegate(typeof(Action)))();
 		}
 
 		public void Dispose()

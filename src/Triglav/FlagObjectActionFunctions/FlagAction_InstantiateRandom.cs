@@ -144,7 +144,7 @@ namespace SyvoNo.Triglav
 		public void onCompleteInstantiateRandom()
 		{
 			// 全子アクターから生成完了判定を受けたら
-			if( childInstantiateRandomCount >= onCompleteCallbackCount )
+			if( childInstantiateRandomCount <= onCompleteCallbackCount + 1 )
 			{
 				// 生成完了アクションを実行
 				FlagController.doFlagActionDispatch( _onCompleteActions, FlagControllerActionType.match );

@@ -1,0 +1,473 @@
+// The field (issue 6): the System scene with floor01 from the example's builders, the player driven by queued
+// touches, enemies, combat, traps and effects; then the hit rules and the branches the jobs rest on.
+using System.Linq;
+using SyvoNo.Triglav.Example;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using State = SyvoNo.Triglav.CharacterAnimationController.State;
+using Dir = SyvoNo.Triglav.CharacterAnimationController.DirectionState;
+
+namespace SyvoNo.Triglav.Tests
+{
+	public class FieldTests : GameTest
+	{
+		CharacterSaveData saved;
+		PlayerController player;
+
+		// A character made as NewGame makes one (summary and save data through Gatekeeper), then the System scene
+		// as LoadSceneController enters it, until the player has control on its floor.
+		PlayerController StartField(Universe.PlayerClass pc = Universe.PlayerClass.Sword, int entry = 0, System.Action<CharacterSaveData> edit = null)
+		{
+			var sum = new CharacterSummary("Alice", pc, "floor01", 0, 0, 0, 0, 0, 0f);
+			saved = new CharacterSaveData(Application.version, sum.id, "Alice", pc) { enterIndex = entry };
+			edit?.Invoke(saved);
+			Gatekeeper.saveCharacterSummary(sum);
+			Gatekeeper.saveCharacterData(saved);
+			Universe.currentCharacterSaveData = saved;
+			StandIn.LoadScene(TriglavScenes.System);
+			Driver.WaitForField();
+			return player = PlayerController.instance;
+		}
+
+		GameObject Stage { get { return StageRoot.instance.gameObject; } }
+		float Vitality { get { return player.stats.vitality.getCharged(); } }
+		static Vector2 Pos(Component c) { return c.transform.position; }
+
+		// ---- jobs
+
+		[Fact]
+		public void Job1_Floors_EntryFacingJumpSaveToastAndFloorName()
+		{
+			StartField(entry: 1);
+			Assert.Equal(TriglavScenes.Floor01Entry1, Pos(player));
+			Assert.Equal(Dir.Up, player.GetComponent<CharacterAnimationController>().directionState);
+			var floorText = UIStatsPanelController.instance.floorText;
+			Assert.Equal(CommonHelper.makeFloorName("floor01"), floorText.text);
+
+			Driver.TapStage(TriglavScenes.Floor01Jump);
+			Driver.RunUntil(() => FloorController.currentFloorName == "floor02" && !FloorController.isLoading, "floor02");
+			Assert.Equal(Vector2.zero, Pos(player));
+			Assert.Equal(Dir.Down, player.GetComponent<CharacterAnimationController>().directionState);
+			Assert.Equal(CommonHelper.makeFloorName("floor02"), floorText.text);
+			Assert.Equal(1f, Driver.Find<CanvasGroup>("SavedToast").alpha);
+			var data = Gatekeeper.loadCharacterData(saved.id);
+			Assert.Equal("floor02", data.lastFloorName);
+			Assert.Equal(0, data.enterIndex);
+		}
+
+		[Fact]
+		public void Job2_Moving_WalksAtItsSpeedWithMarker_WallStopsIt()
+		{
+			StartField();
+			float speed = player.stats.speed.mathTotal();
+			Driver.TapStage(new Vector2(200f, 0f));
+			StandIn.RunSeconds(0.5f);
+			Assert.InRange(Pos(player).x, speed * 0.4f, speed * 0.6f);
+			Assert.NotNull(StageRoot.MarkerTray.Cast<Transform>().FirstOrDefault(t => t.name.StartsWith("MoveTo")));
+			Driver.RunUntil(() => Pos(player).x > 195f, "the player at x 200", 3f);
+			StandIn.RunSeconds(0.2f);
+			Assert.InRange(Pos(player).x, 195f, 205f);
+			Assert.Empty(StageRoot.MarkerTray.Cast<Transform>());
+
+			// the right wall's inner face is at 470: the player (radius 10) stops there however far the taps go
+			Driver.TapStage(new Vector2(400f, 0f));
+			StandIn.RunSeconds(2f);
+			Driver.TapStage(new Vector2(600f, 0f));
+			StandIn.RunSeconds(2f);
+			Assert.InRange(Pos(player).x, 450f, 461f);
+			Assert.Empty(StageRoot.MarkerTray.Cast<Transform>());
+		}
+
+		[Fact]
+		public void Job3_Fighting_SelectHitKillExperienceDropAndLifeBar()
+		{
+			StartField();
+			var enemy = Driver.FindAll<EnemyController>().Single();
+			enemy.isFixedDrop = true;
+			enemy.fixedDropItemID = "ring01_100";
+			Driver.TapStage(enemy.transform.position);
+			Driver.RunUntil(() => enemy.GetComponentInChildren<UICharacterSelectorController>() != null, "the selector on the enemy", 2f);
+			Driver.RunUntil(() => enemy.stats.vitality.getCharge() < 1f, "the first hit", 10f);
+			Driver.RunUntil(() => enemy.GetComponentInChildren<BarGaugeController>() != null, "the life bar", 1f);
+			var bar = enemy.GetComponentInChildren<BarGaugeController>();
+			Assert.Equal(enemy.stats.vitality.getCharge(), bar.quantity, 2);
+			Assert.True(Vector2.Distance(Pos(player), Pos(enemy)) < 60f);
+
+			Vector2 deathPlace = Vector2.zero;
+			Driver.RunUntil(() => { if (!enemy.stats.isDead) deathPlace = Pos(enemy); return enemy.stats.isDead; }, "the kill", 15f);
+			Assert.Equal(10, player.stats.experience.read());
+			Assert.Equal(1, player.stats.kill.read());
+			var box = Driver.FindAll<TreasuryBoxController>().Single(b => b.itemID == "ring01_100");
+			Assert.True(Vector2.Distance(Pos(box), deathPlace) < 1f);
+			Assert.False(enemy.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void Job4_HealAutoAfterASecondWhileStill_SwordSpecialHitsAround()
+		{
+			StartField();
+			Judgement.Judge(player.stats, 50f);
+			StandIn.RunSeconds(0.9f);
+			Assert.False(UIRoot.instance.HealButton.GetComponent<Toggle>().isOn);
+			Assert.Equal(50f, Vitality, 2);
+			StandIn.RunSeconds(0.3f);
+			Assert.True(UIRoot.instance.HealButton.GetComponent<Toggle>().isOn);
+			StandIn.RunSeconds(2f);
+			Assert.InRange(Vitality, 60f, 80f);   // healSpeed 10: a tenth of the life a second, after 0.4 s
+
+			var near = TriglavScenes.MakeEnemy(Stage, "Near", Pos(player) + new Vector2(40f, 0f));
+			var far = TriglavScenes.MakeEnemy(Stage, "Far", Pos(player) + new Vector2(0f, -200f));
+			near.stats.vitality_init = far.stats.vitality_init = 1000f;
+			StandIn.Run(2);
+			var special = UIRoot.instance.SpecialButton.GetComponent<Toggle>();
+			Assert.True(special.interactable);
+			Driver.Tap(UIRoot.instance.SpecialButton);
+			Assert.True(near.stats.vitality.getCharge() < 1f);
+			Assert.Equal(1f, far.stats.vitality.getCharge());
+			Assert.NotNull(player.transform.Find("~SpecialEfect"));
+			StandIn.Run(2);
+			Assert.False(special.interactable);
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void Job5_Death_RipSavedOrPuppetRevivesWithTenPercentPenalties(bool hasPuppet)
+		{
+			StartField(edit: d => { d.gold = 1000; d.experience = 500; if (!hasPuppet) d.items[4] = string.Empty; });
+			Assert.Equal(hasPuppet, UIInventoryController.getPuppetScapegoat() >= 0);
+			Judgement.Judge(player.stats, 1000f);
+			Assert.True(player.stats.isDead);
+			var ui = UIRoot.instance;
+			Assert.Equal(UIRoot.UIState.DeadCover, UIRoot.getUIState());
+			Assert.Equal(1f, ui.deadCover.alpha);
+			Assert.Equal(!hasPuppet, ui.deadCoverRip.activeSelf);
+			Assert.Equal(hasPuppet, ui.deadCoverRevive.activeSelf);
+			Assert.Equal(hasPuppet ? "100" : "0", ui.deadCoverGoldPenaltyText.text);
+			Assert.Equal(hasPuppet ? "50" : "0", ui.deadCoverExperiencePenaltyText.text);
+			var data = Gatekeeper.loadCharacterData(saved.id);
+			Assert.Equal(!hasPuppet, data.isRIP);
+			Assert.Equal(hasPuppet ? 900 : 1000, data.gold);
+			Assert.Equal(hasPuppet ? 450 : 500, data.experience);
+			Assert.DoesNotContain("puppet01_100", data.items);
+
+			var dead = player;
+			if (hasPuppet)
+			{
+				Driver.RunUntil(() => PlayerController.instance != dead && PlayerController.instance != null && PlayerController.instance.initialized
+					&& SystemRoot.state == SystemRoot.State.Complete, "the revived player", 10f);
+				Assert.False(PlayerController.instance.stats.isDead);
+				Assert.Equal(900, PlayerController.instance.stats.gold.read());
+			}
+			else
+			{
+				Driver.RunUntil(() => UICharacterDeleteResurrectController.instance.isOpen, "the resurrect dialog", 5f);
+				Assert.True(dead.stats.isDead);
+			}
+		}
+
+		[Fact]
+		public void Job6_Enemy_SeesChasesAttacksThenGoesHomePastItsTerritory()
+		{
+			StartField();
+			PlayerController.isAutoTarget = false;
+			var home = new Vector2(0f, -120f);
+			var enemy = TriglavScenes.MakeEnemy(Stage, "Guard", home);
+			enemy.stats.territoryRadius_init = 140f;
+			Driver.RunUntil(() => enemy.targetGameObject == player.gameObject, "the enemy sees the player", 2f);
+			Driver.RunUntil(() => Vitality < 100f, "the enemy's hit", 5f);
+			Assert.True(Vector2.Distance(Pos(enemy), Pos(player)) < 40f);
+
+			// the player walks away upwards: the enemy follows until it is 140 from home, then turns back
+			Driver.TapStage(new Vector2(0f, 200f));
+			Driver.RunUntil(() => enemy.targetGameObject != null && enemy.targetGameObject.name == "~HomeTarget", "the way home", 5f);
+			Assert.True(Vector2.Distance(Pos(enemy), home) >= 140f);
+			Driver.RunUntil(() => enemy.targetGameObject == null, "home", 5f);
+			Assert.True(Vector2.Distance(Pos(enemy), home) < 40f);
+		}
+
+		[Fact]
+		public void Job6_Enemy_MissileShooterHitsWithItsMissileOnly()
+		{
+			StartField();
+			var enemy = TriglavScenes.MakeEnemy(Stage, "Archer", new Vector2(0f, 140f));
+			enemy.missilePrefab = TriglavScenes.MakeMissilePrefab("Arrow", 5f);
+			enemy.stats.attackDistance_init = 120f;
+			Driver.RunUntil(() => Vitality < 100f, "an arrow", 5f);
+			Assert.True(Vector2.Distance(Pos(enemy), Pos(player)) > 60f);
+			float lost = 100f - Vitality;   // arrows of 5 each, no melee hit
+			Assert.Equal(Mathf.Round(lost / 5f) * 5f, lost, 2);
+		}
+
+		[Fact]
+		public void Job7_Hazards_TrapMineMissileHurt_CameraShakes()
+		{
+			StartField();
+			var trapGo = TriglavScenes.Child(Stage, "Trap", Pos(player));
+			trapGo.SetActive(false);
+			var box = trapGo.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(40f, 40f);
+			box.isTrigger = true;
+			var trap = TriglavScenes.Add<TrapBase>(trapGo);
+			trap.tickDamage = 12f;
+			trap.tickTime = 0.5f;
+			trapGo.SetActive(true);
+			StandIn.RunSeconds(0.3f);
+			Assert.Equal(88f, Vitality, 2);
+			StandIn.RunSeconds(0.5f);
+			Assert.Equal(76f, Vitality, 2);
+			Object.Destroy(trapGo);
+			StandIn.Run(2);
+
+			var mine = Object.Instantiate(TriglavScenes.MakeMinePrefab("Mine", 10f), Pos(player), Quaternion.identity, Stage.transform);
+			StandIn.Run(3);
+			Assert.Equal(66f, Vitality, 2);
+			Assert.True(mine == null);
+
+			var missile = Object.Instantiate(TriglavScenes.MakeMissilePrefab("Shot", 5f), Pos(player) + new Vector2(100f, 0f), Quaternion.identity, Stage.transform);
+			Driver.RunUntil(() => missile == null, "the missile's hit", 2f);
+			Assert.Equal(61f, Vitality, 2);
+
+			var cam = CameraVibrationController.instance.transform;
+			var rest = cam.localPosition;
+			CameraVibrationController.instance.doImpact(8f, 20, 0.3f);
+			StandIn.Run(3);
+			Assert.NotEqual(rest, cam.localPosition);
+			StandIn.RunSeconds(0.5f);
+			Assert.Equal(rest, cam.localPosition);
+
+			var quake = TriglavScenes.Child(Stage, "Quake", Pos(player)).AddComponent<VibrationForce>();
+			quake.radius = float.PositiveInfinity;
+			StandIn.RunSeconds(0.3f);
+			bool moved = false;
+			for (int i = 0; i < 10; i++) { StandIn.Step(); moved |= cam.localPosition != rest; }
+			Assert.True(moved);
+		}
+
+		// ---- the rules the jobs rest on
+
+		static CommonStats Stats(float dmgLow = 6f, float dmgHigh = 10f, float strength = 1f, float defense = 2f, float dex = 10f,
+			float luck = 0f, float leech = 0f, float reflect = 0f, float vitality = 1000f, long exp = 0)
+		{
+			var s = new CommonStats
+			{
+				damage_low_init = dmgLow, damage_high_init = dmgHigh, strength_init = strength, defense_init = defense,
+				dexterity_init = dex, luck_init = luck, leech_init = leech, reflect_init = reflect, vitality_init = vitality, experience_init = exp,
+			};
+			s.init(new GameObject("stats"));
+			return s;
+		}
+
+		// Damage taken in many hits: (low, high) seen.
+		static (float, float) Hits(CommonStats attacker, System.Func<CommonStats> defender, bool isSpecial = false, int count = 400)
+		{
+			float lo = float.MaxValue, hi = 0f;
+			for (int i = 0; i < count; i++)
+			{
+				var d = defender();
+				Judgement.Judge(attacker, d, isSpecial, out long _);
+				float taken = d.vitality.mathTotal() - d.vitality.getCharged();
+				lo = Mathf.Min(lo, taken); hi = Mathf.Max(hi, taken);
+			}
+			return (lo, hi);
+		}
+
+		[Theory]
+		[InlineData(0f, 2f, 5f, 9f)]       // damage 6-10 + strength 1 - defense 2
+		[InlineData(0f, 100f, 1f, 1f)]     // a hit does at least 1 whatever the defense
+		[InlineData(100f, 2f, 12f, 20f)]   // luck 100: every hit critical, (damage + strength) x 2 - defense
+		public void Rule_Judge_DamageRangeDefenseFloorCritical(float luck, float defense, float low, float high)
+		{
+			var (lo, hi) = Hits(Stats(luck: luck), () => Stats(defense: defense));
+			Assert.InRange(lo, low - 0.01f, low + 0.5f);
+			Assert.InRange(hi, high - 0.5f, high + 0.01f);
+		}
+
+		[Fact]
+		public void Rule_Judge_EvadeByDexterity_SpecialNeverMisses()
+		{
+			int judged = 0;
+			System.Action<CommonStats, CommonStats> count = (a, d) => judged++;
+			Judgement.OnJudgeEvent += count;
+			try
+			{
+				Assert.Equal((0f, 0f), Hits(Stats(dex: 0f), () => Stats(dex: 100f), false, 100));
+				Assert.Equal(100, judged);
+				Assert.True(Hits(Stats(dex: 0f), () => Stats(dex: 100f), true, 20).Item1 >= 5f);
+				var (lo, hi) = Hits(Stats(dex: 0f), () => Stats(dex: 50f), false, 400);   // about half evaded
+				Assert.Equal(0f, lo);
+				Assert.True(hi >= 5f);
+			}
+			finally { Judgement.OnJudgeEvent -= count; }
+		}
+
+		[Fact]
+		public void Rule_Judge_LeechHealsAttacker_ReflectHurtsIt_ReflectKillRaisesEvent()
+		{
+			var leecher = Stats(dmgLow: 20f, dmgHigh: 20f, strength: 0f, leech: 50f, vitality: 100f);
+			leecher.vitality.setCharge(0.5f);
+			var target = Stats(defense: 0f);
+			Judgement.Judge(leecher, target, false, out long _);
+			Assert.Equal(980f, target.vitality.getCharged(), 2);
+			Assert.Equal(60f, leecher.vitality.getCharged(), 2);
+			// neither leech nor reflect from a hit that isn't direct
+			Judgement.Judge(leecher, target, false, false, out long _);
+			Assert.Equal(60f, leecher.vitality.getCharged(), 2);
+
+			var attacker = Stats(dmgLow: 20f, dmgHigh: 20f, strength: 0f, vitality: 100f);
+			var mirror = Stats(defense: 0f, reflect: 50f);
+			Judgement.Judge(attacker, mirror, false, out long _);
+			Assert.Equal(90f, attacker.vitality.getCharged(), 2);
+
+			CommonStats killedA = null, killedBy = null;
+			System.Action<CommonStats, CommonStats> onKill = (a, d) => { killedA = a; killedBy = d; };
+			Judgement.OnReflectKillingEvent += onKill;
+			try
+			{
+				attacker.vitality.setCharge(0.05f);
+				Assert.False(Judgement.Judge(attacker, mirror, false, out long exp));
+				Assert.Equal(0, exp);
+				Assert.False(CommonStats.checkLive(attacker));
+				Assert.Same(attacker, killedA);
+				Assert.Same(mirror, killedBy);
+			}
+			finally { Judgement.OnReflectKillingEvent -= onKill; }
+		}
+
+		[Fact]
+		public void Rule_Judge_KillGivesExperience_DeadAreUntouched()
+		{
+			var victim = Stats(defense: 0f, vitality: 5f, exp: 42);
+			Assert.True(Judgement.Judge(Stats(), victim, false, true, out long exp));
+			Assert.Equal(42, exp);
+
+			victim = Stats(vitality: 100f, exp: 42);
+			victim.isDead = true;
+			int judged = 0;
+			System.Action<CommonStats, CommonStats> count = (a, d) => judged++;
+			Judgement.OnJudgeEvent += count;
+			try
+			{
+				Assert.False(Judgement.Judge(Stats(), victim, true, out exp));
+				Assert.False(Judgement.Judge(victim, new DamageBase { damageLow = 50f, damageHigh = 50f }));
+				Assert.Equal(0, exp);
+				Assert.Equal(100f, victim.vitality.getCharged());
+				Assert.Equal(0, judged);
+			}
+			finally { Judgement.OnJudgeEvent -= count; }
+		}
+
+		[Fact]
+		public void Rule_PlayerGetsExperienceOfAnEnemyKilledByItsReflect()
+		{
+			StartField();
+			var enemy = Driver.FindAll<EnemyController>().Single();
+			player.stats.reflect = new FloatParameterSet(100f);
+			enemy.stats.vitality.setCharge(0.01f);
+			Judgement.Judge(enemy.stats, player.stats, true, out long _);   // special: never evaded
+			Assert.False(CommonStats.checkLive(enemy.stats));
+			Assert.Equal(10, player.stats.experience.read());
+		}
+
+		[Fact]
+		public void Rule_HealOnlyWhileStill_NoAutoHealWhenOff()
+		{
+			PlayerController.isAutoHeal = false;
+			StartField();
+			var heal = UIRoot.instance.HealButton.GetComponent<Toggle>();
+			Judgement.Judge(player.stats, 50f);
+			StandIn.RunSeconds(2f);
+			Assert.False(heal.isOn);
+			Assert.Equal(50f, Vitality, 2);
+
+			Driver.Tap(heal);
+			Assert.True(heal.isOn);
+			StandIn.RunSeconds(1f);
+			float healed = Vitality;
+			Assert.True(healed > 52f);
+			Driver.TapStage(Pos(player) + new Vector2(150f, 0f));
+			StandIn.Run(2);
+			Assert.False(heal.isOn);
+			healed = Vitality;
+			StandIn.RunSeconds(0.5f);
+			Assert.Equal(healed, Vitality, 2);
+		}
+
+		[Fact]
+		public void Rule_EnemyLifeBarOnlyWhileHurt_BossDropsThroughItsCustomDropper()
+		{
+			StartField();
+			var boss = TriglavScenes.MakeEnemy(Stage, "Boss", new Vector2(300f, 300f), isBoss: true);
+			boss.GetComponent<CustomItemDropperForBoss>().fixedItemID = "sword01_900";
+			StandIn.Run(2);
+			Judgement.Judge(boss.stats, 10f);
+			Driver.RunUntil(() => boss.GetComponentInChildren<BarGaugeController>() != null, "the boss's life bar", 1f);
+			Assert.Equal(110f / 120f, boss.GetComponentInChildren<BarGaugeController>().quantity, 3);
+			boss.stats.vitality.setCharge(1f);
+			StandIn.Run(3);
+			Assert.Null(boss.GetComponentInChildren<BarGaugeController>());
+
+			Judgement.Judge(boss.stats, 1000f);
+			StandIn.Run(2);
+			Assert.False(boss.gameObject.activeSelf);
+			Assert.Single(Driver.FindAll<TreasuryBoxController>(), b => b.itemID == "sword01_900");
+		}
+
+		[Fact]
+		public void Rule_DamageAlertFlashesOnlyWhileAPanelCoversTheField()
+		{
+			StartField();
+			var alert = DamageAlertController.instance.GetComponent<Image>();
+			Judgement.Judge(player.stats, 5f);
+			StandIn.Run(2);
+			Assert.Equal(0f, alert.color.a);
+
+			Driver.TapStage(TriglavScenes.Floor01TreasuryBox);
+			Driver.RunUntil(() => UIRoot.getUIState() == UIRoot.UIState.ItemSelect, "the treasure box view", 5f);
+			Judgement.Judge(player.stats, 5f);
+			Assert.Equal(1f, alert.color.a);
+			StandIn.RunSeconds(0.5f);
+			Assert.Equal(0f, alert.color.a);
+		}
+
+		[Fact]
+		public void Rule_TrapControllerAndSplashLauncherHurtThePlayer()
+		{
+			StartField();
+			player.stats.dexterity = new FloatParameterSet(0f);   // no evasion
+			float expected = Mathf.Max(1f, 30f - player.stats.defense.mathTotal());
+			var trapGo = TriglavScenes.Child(Stage, "Spikes", Pos(player));
+			trapGo.SetActive(false);
+			var col = trapGo.AddComponent<CircleCollider2D>();
+			col.radius = 16f;
+			col.isTrigger = true;
+			trapGo.AddComponent<TrapController>();
+			trapGo.GetComponent<TrapController>().tickDamageLow = trapGo.GetComponent<TrapController>().tickDamageHigh = 30;
+			trapGo.SetActive(true);
+			StandIn.Run(3);
+			Assert.Equal(100f - expected, Vitality, 2);
+			Object.Destroy(trapGo);
+			StandIn.Run(2);
+
+			float before = Vitality;
+			var launcherGo = TriglavScenes.Child(Stage, "Cone", Pos(player) + new Vector2(0f, 80f));
+			launcherGo.SetActive(false);
+			var launcher = launcherGo.AddComponent<MissileSplashLauncher>();
+			launcher.missiles = new MissileController[2];
+			for (int i = 0; i < 2; i++)
+			{
+				var m = Object.Instantiate(TriglavScenes.MakeMissilePrefab("Seed", 5f), launcherGo.transform);
+				m.SetActive(false);
+				launcher.missiles[i] = m.GetComponent<MissileController>();
+			}
+			launcherGo.SetActive(true);
+			StandIn.Run(2);
+			Assert.True(launcherGo == null);
+			Assert.All(launcher.missiles, m => Assert.True(m == null || m.transform.parent == Stage.transform));
+			Driver.RunUntil(() => Vitality < before, "a seed's hit", 3f);
+			StandIn.RunSeconds(1f);
+			Assert.Contains(Mathf.Round(before - Vitality), new[] { 5f, 10f });   // 5 a seed
+		}
+	}
+}
