@@ -91,7 +91,7 @@ namespace SyvoNo.Triglav.Tests
 			Driver.RunUntil(() => enemy.stats.vitality.getCharge() < 1f, "the first hit", 10f);
 			Driver.RunUntil(() => enemy.GetComponentInChildren<BarGaugeController>() != null, "the life bar", 1f);
 			var bar = enemy.GetComponentInChildren<BarGaugeController>();
-			Assert.Equal(enemy.stats.vitality.getCharge(), bar.quantity, 2);
+			Assert.InRange(bar.quantity, enemy.stats.vitality.getCharge() - 0.02f, enemy.stats.vitality.getCharge() + 0.02f);   // it regenerates between frames
 			Assert.True(Vector2.Distance(Pos(player), Pos(enemy)) < 60f);
 
 			Vector2 deathPlace = Vector2.zero;
@@ -468,6 +468,180 @@ namespace SyvoNo.Triglav.Tests
 			Driver.RunUntil(() => Vitality < before, "a seed's hit", 3f);
 			StandIn.RunSeconds(1f);
 			Assert.Contains(Mathf.Round(before - Vitality), new[] { 5f, 10f });   // 5 a seed
+		}
+
+		// ---- the enemies' options, the Axe's and Dagger's specials, a trap on a path
+
+		// An enemy that lasts (life 1000) and hits for 10 (less the player's defense).
+		EnemyController Foe(string name, Vector2 at, System.Action<EnemyController> set = null)
+		{
+			var e = TriglavScenes.MakeEnemy(Stage, name, at);
+			e.stats.vitality_init = 1000f;
+			e.stats.damage_low_init = e.stats.damage_high_init = 10f;
+			set?.Invoke(e);
+			return e;
+		}
+
+		// The enemy comes from 120 below; its melee reaches 20. Where it is `after` s past the player's first hurt,
+		// and that hurt, tell its option apart: a mine (7, no defense) laid on the player from afar, a leap's impact on landing,
+		// a dash through the player that bounces off the top wall (460) and ends 800 on, running away after a hit.
+		[Theory]
+		[InlineData("mine", 0f, 60f, 100f)]
+		[InlineData("leap", 0f, 30f, 80f)]
+		[InlineData("dash", 3f, 150f, 300f)]
+		[InlineData("runaway", 1.5f, 180f, 260f)]
+		public void Job6_EnemyOption_HurtsThePlayerAsWritten(string option, float after, float minDist, float maxDist)
+		{
+			StartField();
+			PlayerController.isAutoTarget = false;
+			var e = Foe(option, new Vector2(0f, -120f), x =>
+			{
+				x.stats.dexterity_init = 100f;   // never evaded
+				switch (option)
+				{
+					case "mine": x.minePrefab = TriglavScenes.MakeMinePrefab("Mine", 7f); x.mineShootDistance = 120f; x.mineCooldownTime = 5f;
+						x.mineSetPosition = EnemyController.MineSetPosition.Target; break;
+					case "leap": x.isUseLeapAttack = true; x.leapAttackCooldownTime = 5f; x.leapAttackDistance = new MinMaxFloat(60f, 140f);
+						x.leapAttackSeppd = 10f; x.leapAttackHighMax = 40f; x.leapAttackEndPointOffsetDistance = 20f; x.leapAttackImpactRadius = 80f; break;
+					case "dash": x.isDashAttack = true; x.dashAttackMoveSpeed = 10f; x.dashAttackDistance = 800f; x.dashAttackRestTime = 2f;
+						x.dashAttackTickTime = 0.5f; x.dashAttackRange = 30f; x.stats.attackDistance_init = 120f; break;
+					case "runaway": x.isWallThrough = true; x.isRunawayOnHit = true; x.runawayDistance = 200f; x.stats.attackDistance_init = 60f; break;
+				}
+			});
+			Driver.RunUntil(() => Vitality < 100f, "the first hurt", 3f);
+			Assert.Equal(100f - (option == "mine" ? 7f : 10f - player.stats.defense.mathTotal()), Vitality, 2);
+			StandIn.RunSeconds(after);
+			Assert.InRange(Vector2.Distance(Pos(e), Pos(player)), minDist, maxDist);
+			Assert.Equal(after > 0f, e.targetGameObject == null);
+		}
+
+		[Fact]
+		public void Job6_EnemyOption_WanderRoamsWhileNoOneIsInSight()
+		{
+			StartField();
+			var e = Foe("Wanderer", new Vector2(300f, -300f), x => { x.isWander = true; x.wanderTheGScoreToStopAt = 100000; x.stats.viewRadius_init = 10f; });
+			Driver.RunUntil(() => Vector2.Distance(Pos(e), new Vector2(300f, -300f)) > 50f, "a wander 50 from home", 1f);
+			Assert.Null(e.targetGameObject);
+		}
+
+		// "Healer-Chief" finds its parent Chief by name, walks into heal range, heals it after the delay, dies with it.
+		[Fact]
+		public void Job6_EnemyOption_HealerHealsItsParentAndDiesWithIt()
+		{
+			StartField();
+			var chief = Foe("Chief", new Vector2(300f, 300f), x =>
+			{
+				x.gameObject.SetActive(false);   // a heal parent is listed on enable
+				x.isHealParent = true;
+				x.stats.healSpeed_init = 0f;
+				x.gameObject.SetActive(true);
+			});
+			var healer = Foe("Healer-Chief", new Vector2(300f, 100f), x => { x.isHealer = true; x.healRange = 100f; x.healPower = 2f;
+				x.healStartDelay = 0.5f; x.isDieByParentDead = true; });
+			StandIn.Run(3);
+			Assert.Same(chief, healer.healTarget);
+			Assert.Equal("Healer", healer.name);
+			Judgement.Judge(chief.stats, 500f);
+			StandIn.RunSeconds(0.9f);
+			Assert.True(Vector2.Distance(Pos(healer), Pos(chief)) <= 100f);
+			Assert.Equal(0.5f, chief.stats.vitality.getCharge(), 3);
+			StandIn.RunSeconds(1f);
+			Assert.True(chief.stats.vitality.getCharge() > 0.6f);   // 1/healPower of the life a second
+			Judgement.Judge(chief.stats, 1000f);
+			StandIn.Run(2);
+			Assert.True(healer.stats.isDead);
+		}
+
+		// A chicken far from home (> 0.8 view radius) goes home when a blow takes it under 60 % while a friend fights on.
+		[Fact]
+		public void Job6_EnemyOption_ChickenRunsHomeUnder60Percent()
+		{
+			StartField();
+			PlayerController.isAutoTarget = false;
+			var home = new Vector2(0f, -300f);
+			var chicken = Foe("Chicken", home, x => { x.isChicken = true; x.stats.vitality_init = 100f; });
+			Foe("Friend", new Vector2(60f, 0f));
+			StandIn.Run(3);
+			chicken.transform.position = new Vector3(0f, -40f);
+			Driver.RunUntil(() => chicken.targetGameObject == player.gameObject, "the chicken's fight", 1f);
+			Judgement.Judge(chicken.stats, 30f);
+			StandIn.Run(2);
+			Assert.Same(player.gameObject, chicken.targetGameObject);
+			Judgement.Judge(chicken.stats, 20f);
+			StandIn.Run(2);
+			Assert.Equal("~HomeTarget", chicken.targetGameObject.name);
+			Driver.RunUntil(() => chicken.targetGameObject == null, "home", 5f);
+			Assert.True(Vector2.Distance(Pos(chicken), home) < 40f);
+		}
+
+		// Both wait (toggle on) for a target; the Axe walks up and strikes its target alone from 2 x its attack distance
+		// (40); the Dagger strikes all within 80 of the tapped point at once, later a selected target wherever it is.
+		[Theory]
+		[InlineData(Universe.PlayerClass.Axe)]
+		[InlineData(Universe.PlayerClass.Dagger)]
+		public void Job4_Special_AxeOnItsTarget_DaggerOnTheTappedPointOrTarget(Universe.PlayerClass pc)
+		{
+			StartField(pc);
+			PlayerController.isAutoTarget = false;
+			System.Action<EnemyController> still = x => { x.isFixedMode = true; x.stats.defense_init = 0f; };
+			var ogre = Foe("Ogre", new Vector2(0f, -200f), still);
+			var imp = Foe("Imp", new Vector2(30f, -170f), still);
+			var special = UIRoot.instance.SpecialButton.GetComponent<Toggle>();
+			StandIn.Run(2);
+			Driver.Tap(UIRoot.instance.SpecialButton);
+			Assert.True(special.isOn);
+			var point = pc == Universe.PlayerClass.Axe ? Pos(ogre) : new Vector2(-40f, -200f);
+			Driver.TapStage(point);
+			Driver.RunUntil(() => ogre.stats.vitality.getCharge() < 1f, "the special's hit", 3f);
+			StandIn.Run(2);
+			Assert.False(special.interactable);
+			Assert.False(special.isOn);
+			float dist = Vector2.Distance(Pos(player), Pos(ogre));
+			if (pc == Universe.PlayerClass.Axe)
+			{
+				Assert.InRange(dist, 60f, 80f);
+				Assert.Equal(1f, imp.stats.vitality.getCharge());   // 56 from the player: a blow around it would reach
+				Assert.NotNull(player.transform.Find("~SpecialEfect"));
+				return;
+			}
+			Assert.True(dist > 190f);
+			Assert.True(imp.stats.vitality.getCharge() < 1f);
+			Assert.True(Vector2.Distance(point, Pos(Stage.transform.Find("~SpecialEfect"))) < 0.01f);
+			StandIn.RunSeconds(5.5f);
+			float impLife = imp.stats.vitality.getCharged();
+			Driver.TapStage(Pos(imp));
+			Driver.Tap(UIRoot.instance.SpecialButton);
+			Assert.True(imp.stats.vitality.getCharged() < impLife);
+			Assert.True(Vector2.Distance(Pos(player), Pos(imp)) > 150f);
+		}
+
+		// A trap on a DOTweenPath with isRewindOnHit: back to its start, paused, when it hits the player.
+		[Fact]
+		public void Job7_TrapOnAPath_RewindsToItsStartOnHit()
+		{
+			StartField();
+			var go = TriglavScenes.Child(Stage, "Roller", new Vector2(-150f, 0f));
+			go.SetActive(false);
+			var path = go.AddComponent<DG.Tweening.DOTweenPath>();
+			path.wps.Add(new Vector3(150f, 0f));
+			path.duration = 2f;
+			path.easeType = DG.Tweening.Ease.Linear;
+			var box = go.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(40f, 40f);
+			box.isTrigger = true;
+			var trap = TriglavScenes.Add<TrapBase>(go);
+			trap.isRewindOnHit = true;
+			trap.tickDamage = 5f;
+			go.SetActive(true);
+			StandIn.RunSeconds(0.5f);
+			Assert.InRange(Pos(go.transform).x, -80f, -70f);
+			Driver.RunUntil(() => Vitality < 100f, "the roller's hit", 1f);
+			StandIn.RunSeconds(1f);
+			Assert.Equal(95f, Vitality, 2);
+			Assert.Equal(new Vector2(-150f, 0f), Pos(go.transform));
+			trap.isPause = false;
+			StandIn.RunSeconds(0.5f);
+			Assert.InRange(Pos(go.transform).x, -80f, -70f);
 		}
 	}
 }

@@ -228,7 +228,7 @@ namespace UnityEngine
 				if (Overlaps(pc, origin, half, true, 0f)) { t = 0f; n = -dir; }
 				else if (!Sweep(origin, dir, distance, half, true, pc, out t, out n)) continue;
 				Vector2 centroid = origin + dir * t;
-				res.Add(new RaycastHit2D { collider = c, centroid = centroid, point = centroid - n * radius, normal = n, distance = t,
+				res.Add(new RaycastHit2D { collider = c, centroid = centroid, point = centroid - n * radius, normal = n, distance = Mathf.Max(0f, t - skin),
 					fraction = float.IsInfinity(distance) ? 0f : (distance > 0f ? t / distance : 0f) });
 			}
 			res.Sort((a, b) => a.distance.CompareTo(b.distance));
