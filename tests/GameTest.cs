@@ -22,6 +22,7 @@ namespace SyvoNo.Triglav.Tests
 			Directory.CreateDirectory(prefsDir);
 			Environment.SetEnvironmentVariable("TRIGLAV_PREFS_DIR", prefsDir);
 			StandIn.Reset();
+			UnityEngine.Random.InitState(20261210);   // the same rolls every run
 			ResetGameStatics();
 			TriglavScenes.Register();
 		}
