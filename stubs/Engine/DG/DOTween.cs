@@ -13,10 +13,7 @@ namespace DG.Tweening
 
 	public enum Ease
 	{
-		Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-		InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc,
-		InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce,
-		Flash, InFlash, OutFlash, InOutFlash
+		Unset, Linear, OutQuad, OutCubic, InExpo, OutExpo, OutBack
 	}
 
 	public static class DOTween
@@ -44,13 +41,13 @@ namespace DG.Tweening
 			return all.Length;
 		}
 
-		// Kills the tweens whose target or id is targetOrId.
+		// Kills the tweens whose target is targetOrId.
 		public static int Kill(object targetOrId)
 		{
 			if (targetOrId == null) return 0;
 			int n = 0;
 			foreach (var t in tweens.ToArray())
-				if (t.active && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId))) { t.Kill(); n++; }
+				if (t.active && Equals(t.target, targetOrId)) { t.Kill(); n++; }
 			return n;
 		}
 
@@ -71,7 +68,7 @@ namespace DG.Tweening
 
 	public abstract class Tween
 	{
-		internal object target, id;
+		internal object target;
 		internal float duration, delay, delayElapsed, position;	// position: time inside the current loop
 		internal int loops = 1, completedLoops;
 		internal LoopType loopType;
@@ -196,37 +193,26 @@ namespace DG.Tweening
 	{
 		internal static float Evaluate(Ease e, float t)
 		{
-			if (e == Ease.Unset) e = Ease.OutQuad;
-			if (e < Ease.InSine || e > Ease.InOutBounce) return t;		// Linear (Flash eases are not used by the game)
-			int family = ((int)e - (int)Ease.InSine) / 3, kind = ((int)e - (int)Ease.InSine) % 3;
-			if (kind == 0) return In(family, t);
-			if (kind == 1) return 1f - In(family, 1f - t);
-			return t < 0.5f ? In(family, 2f * t) * 0.5f : 1f - In(family, 2f - 2f * t) * 0.5f;
-		}
-
-		// The "In" curve of each family (Sine, Quad, Cubic, Quart, Quint, Expo, Circ, Elastic, Back, Bounce).
-		static float In(int family, float t)
-		{
-			switch (family) {
-				case 0: return 1f - Mathf.Cos(t * Mathf.PI * 0.5f);
-				case 1: case 2: case 3: case 4: return Mathf.Pow(t, family + 1);
-				case 5: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
-				case 6: return 1f - Mathf.Sqrt(1f - t * t);
-				case 7:
-					if (t <= 0f || t >= 1f) return t <= 0f ? 0f : 1f;
-					const float p = 0.3f;
-					return -Mathf.Pow(2f, 10f * (t - 1f)) * Mathf.Sin((t - 1f - p / 4f) * (2f * Mathf.PI) / p);
-				case 8: const float s = 1.70158f; return t * t * ((s + 1f) * t - s);
-				default: return 1f - OutBounce(1f - t);
+			switch (e) {
+				case Ease.Unset: case Ease.OutQuad: return Out(0, t);
+				case Ease.OutCubic: return Out(1, t);
+				case Ease.InExpo: return In(2, t);
+				case Ease.OutExpo: return Out(2, t);
+				case Ease.OutBack: return Out(3, t);
+				default: return t;		// Linear
 			}
 		}
 
-		static float OutBounce(float t)
+		static float Out(int family, float t) { return 1f - In(family, 1f - t); }
+
+		// The "In" curve of each family the game uses (Quad, Cubic, Expo, Back).
+		static float In(int family, float t)
 		{
-			if (t < 1f / 2.75f) return 7.5625f * t * t;
-			if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-			if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-			t -= 2.625f / 2.75f; return 7.5625f * t * t + 0.984375f;
+			switch (family) {
+				case 0: case 1: return Mathf.Pow(t, family + 2);
+				case 2: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
+				default: const float s = 1.70158f; return t * t * ((s + 1f) * t - s);
+			}
 		}
 	}
 

@@ -39,7 +39,7 @@ namespace Pathfinding
 	[System.Serializable]
 	public class StartEndModifier
 	{
-		public enum Exactness { SnapToNode, Original, Interpolate, ClosestOnNode, NodeConnection }
+		public enum Exactness { Original }
 
 		public bool addPoints;
 		public Exactness exactStartPoint;

@@ -15,7 +15,6 @@ namespace Sirenix.OdinInspector
 		public float Width;
 		public float LabelWidth;
 		public float PaddingLeft;
-		public float PaddingRight;
 
 		public HorizontalGroupAttribute(string group, float width = 0f, int marginLeft = 0, int marginRight = 0, float order = 0f)
 		{

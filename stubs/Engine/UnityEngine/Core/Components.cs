@@ -16,27 +16,13 @@ namespace UnityEngine
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>(bool includeInactive = false) { return go.GetComponentInParent<T>(includeInactive); }
-		public Component GetComponentInParent(Type type, bool includeInactive = false) { return go.GetComponentInParent(type, includeInactive); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
 
-		public bool CompareTag(string tag) { return go.tag == tag; }
-
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { go.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { go.BroadcastMessage(methodName, parameter, options); }
 
 		// Hooks for built-in components (called by the core when the component is added to / destroyed on its object).
 		internal virtual void OnComponentAdded() { }
@@ -76,33 +62,9 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return Coroutines.Start(this, routine, null);
+			return Coroutines.Start(this, routine);
 		}
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = Life.FindMethod(GetType(), methodName, value);
-			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			var routine = (IEnumerator)Life.Call(this, m, value);
-			if (routine == null) return null;
-			if (!go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!"); return null; }
-			return Coroutines.Start(this, routine, methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var co in StandIn.coroutines.ToArray()) if (co.owner == this && co.routine == routine) Coroutines.Finish(co);
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) Coroutines.Finish(routine); }
-		public void StopCoroutine(string methodName)
-		{
-			foreach (var co in StandIn.coroutines.ToArray()) if (co.owner == this && co.methodName == methodName) Coroutines.Finish(co);
-		}
 		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
 		// Calls a method by name after `time` seconds of game (scaled) time.
@@ -112,11 +74,7 @@ namespace UnityEngine
 			StandIn.invokes.Add(new Invoker { owner = this, name = methodName, due = Time.now + time, rate = repeatRate });
 		}
 		public void CancelInvoke() { foreach (var i in StandIn.invokes) if (i.owner == this) i.cancelled = true; }
-		public void CancelInvoke(string methodName) { foreach (var i in StandIn.invokes) if (i.owner == this && i.name == methodName) i.cancelled = true; }
-		public bool IsInvoking() { foreach (var i in StandIn.invokes) if (i.owner == this && !i.cancelled) return true; return false; }
 		public bool IsInvoking(string methodName) { foreach (var i in StandIn.invokes) if (i.owner == this && !i.cancelled && i.name == methodName) return true; return false; }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	internal sealed class Invoker

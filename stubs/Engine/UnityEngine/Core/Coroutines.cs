@@ -10,8 +10,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal Coroutines.Wait wait;
@@ -31,60 +29,17 @@ namespace UnityEngine
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	// Enumerated like a nested routine: it waits while keepWaiting is true.
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		double until;
-		public WaitForSecondsRealtime(float time) { until = Time.ut + time; }
-		public override bool keepWaiting { get { return Time.ut < until - 1e-7; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
-		Action<AsyncOperation> onCompleted;
-
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-
-		// A handler added after completion is called at once (as Unity does).
-		public event Action<AsyncOperation> completed
-		{
-			add { if (isDone) value?.Invoke(this); else onCompleted += value; }
-			remove { onCompleted -= value; }
-		}
 
 		internal void Complete()
 		{
 			if (isDone) return;
 			isDone = true;
 			progress = 1f;
-			var c = onCompleted;
-			onCompleted = null;
-			c?.Invoke(this);
 		}
 	}
 
@@ -99,9 +54,9 @@ namespace UnityEngine
 		internal enum Phase { Update, Fixed, EndOfFrame }
 		static int fixedPass, endPass;
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			StandIn.coroutines.Add(co);
 			Advance(co);

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): activation, components, tags, messages and lookups. Written from the game's calls.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -19,7 +18,6 @@ namespace UnityEngine
 		internal SceneData sceneData;   // null for a template (not in any scene)
 		internal bool isTemplate;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true, false) { }
 		public GameObject(string name, params Type[] components) : this(name, true, Array.IndexOf(components, typeof(RectTransform)) >= 0)
 		{
@@ -37,7 +35,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public bool activeSelf { get { return _activeSelf; } }
@@ -45,7 +42,6 @@ namespace UnityEngine
 		{
 			get { return _activeSelf && (_transform._parent != null ? _transform._parent.go.activeInHierarchy : sceneData != null); }
 		}
-		public Scene scene { get { return new Scene(sceneData); } }
 
 		public void SetActive(bool value)
 		{
@@ -68,8 +64,7 @@ namespace UnityEngine
 			if (componentType == typeof(RectTransform)) return MakeRect();
 			if (componentType == typeof(Transform)) return _transform;
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
+				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			c.OnComponentAdded();
@@ -114,32 +109,19 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { return Cast<T>(Collect(typeof(T), true, false, false, false)); }
-		public Component[] GetComponents(Type type) { return Collect(type, true, false, false, false).ToArray(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
 			var l = Collect(typeof(T), includeInactive, true, false, true);
 			return l.Count > 0 ? (T)(object)l[0] : default(T);
 		}
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			var l = Collect(type, includeInactive, true, false, true);
-			return l.Count > 0 ? l[0] : null;
-		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), includeInactive, true, false, false)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, includeInactive, true, false, false).ToArray(); }
 
 		public T GetComponentInParent<T>(bool includeInactive = false)
 		{
 			var l = Collect(typeof(T), includeInactive, false, true, true);
 			return l.Count > 0 ? (T)(object)l[0] : default(T);
 		}
-		public Component GetComponentInParent(Type type, bool includeInactive = false)
-		{
-			var l = Collect(type, includeInactive, false, true, true);
-			return l.Count > 0 ? l[0] : null;
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), includeInactive, false, true, false)); }
 
 		static T[] Cast<T>(List<Component> l)
 		{
@@ -180,25 +162,11 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool got = activeInHierarchy && Life.Deliver(this, methodName, value, false);
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool got = false;
-			var all = new List<GameObject>();
-			CollectTree(all);
-			foreach (var g in all) if (!g.destroyed && g.activeInHierarchy) got |= Life.Deliver(g, methodName, parameter, false);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		internal void CollectTree(List<GameObject> res)
@@ -220,41 +188,6 @@ namespace UnityEngine
 		{
 			sceneData = s;
 			foreach (var ch in _transform.children) ch.go.SetSceneRecursive(s);
-		}
-
-		// ---- static lookups (active objects of the loaded scenes) ----
-
-		// A name, or a path "a/b/c" (leading "/" = from a root).
-		public static GameObject Find(string name)
-		{
-			var parts = name.Split('/');
-			bool fromRoot = name.StartsWith("/");
-			foreach (var go in StandIn.AllGameObjects())
-			{
-				if (!go.activeInHierarchy || go._name != parts[parts.Length - 1]) continue;
-				var t = go._transform;
-				int i = parts.Length - 2;
-				for (; i >= (fromRoot ? 1 : 0); i--)
-				{
-					t = t._parent;
-					if (t == null || t.go._name != parts[i]) break;
-				}
-				if (i < (fromRoot ? 1 : 0) && (!fromRoot || t._parent == null)) return go;
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var go in StandIn.AllGameObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var res = new List<GameObject>();
-			foreach (var go in StandIn.AllGameObjects()) if (go.activeInHierarchy && go.tag == tag) res.Add(go);
-			return res.ToArray();
 		}
 	}
 }

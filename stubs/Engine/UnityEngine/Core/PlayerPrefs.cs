@@ -64,7 +64,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
 		public static void DeleteKey(string key) { Remove(key); Write(); }
-		public static void DeleteAll() { store = new Store(); Write(); }
 		public static void Save() { Write(); }
 	}
 }

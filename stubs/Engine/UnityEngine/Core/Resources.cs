@@ -8,25 +8,15 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		public static Object Load(string path) { return Find(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Find(path, typeof(T)); }
-		public static Object Load(string path, Type systemTypeInstance) { return Find(path, systemTypeInstance); }
 
 		// The asset is there at once; isDone comes at the end of the frame.
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			var rr = new ResourceRequest { asset = Find(path, type) };
 			StandIn.pendingOps.Add(() => { rr.Complete(); return true; });
 			return rr;
-		}
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			var op = new AsyncOperation();
-			StandIn.pendingOps.Add(() => { op.Complete(); return true; });
-			return op;
 		}
 
 		static Object Find(string path, Type type)
@@ -45,8 +35,6 @@ namespace UnityEngine
 		readonly byte[] data;
 		string decoded;
 
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { decoded = text; data = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { data = bytes; }
 
 		public string text
@@ -58,7 +46,6 @@ namespace UnityEngine
 				return decoded;
 			}
 		}
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): scenes are built by builders that the host registers per build index. Written from the game's calls.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -47,13 +46,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Builds a registered scene now: objects go into it, Awake/OnEnable run after the builder, then sceneLoaded.
+		// Builds a registered scene now: objects go into it, Awake/OnEnable run after the builder.
 		internal static Scene LoadSceneNow(SceneEntry entry, LoadSceneMode mode)
 		{
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (var s in loadedScenes.ToArray()) UnloadSceneNow(s);
-				Time.levelLoadT = Time.t;
 			}
 			var sd = NewScene(entry.name, entry.buildIndex);
 			loadedScenes.Add(sd);
@@ -64,9 +62,7 @@ namespace UnityEngine
 			try { entry.build?.Invoke(); }
 			finally { deferDepth--; buildingScene = prev; }
 			Life.FlushDeferred();
-			var scene = new Scene(sd);
-			SceneManager.RaiseLoaded(scene, mode);
-			return scene;
+			return new Scene(sd);
 		}
 
 		internal static void UnloadSceneNow(SceneData s)
@@ -76,7 +72,6 @@ namespace UnityEngine
 			s.isLoaded = false;
 			loadedScenes.Remove(s);
 			if (activeScene == s) activeScene = loadedScenes.Count > 0 ? loadedScenes[0] : null;
-			SceneManager.RaiseUnloaded(new Scene(s));
 		}
 	}
 }
@@ -100,8 +95,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return data?.name; } }
 		public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
 		public bool isLoaded { get { return data != null && data.isLoaded; } }
-		public int rootCount { get { return data != null ? data.roots.Count : 0; } }
-		public bool IsValid() { return data != null && (data.isLoaded || data == StandIn.ddolScene); }
 		public GameObject[] GetRootGameObjects() { return data != null ? data.roots.ToArray() : new GameObject[0]; }
 
 		public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
@@ -112,51 +105,21 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-
-		internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; }
-		internal static void RaiseLoaded(Scene s, LoadSceneMode m)
-		{
-			try { sceneLoaded?.Invoke(s, m); } catch (Exception e) { Debug.LogException(e); }
-		}
-		internal static void RaiseUnloaded(Scene s)
-		{
-			try { sceneUnloaded?.Invoke(s); } catch (Exception e) { Debug.LogException(e); }
-		}
-
 		public static int sceneCount { get { return StandIn.loadedScenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return StandIn.registeredScenes.Count; } }
 
 		public static Scene GetActiveScene() { return new Scene(StandIn.TargetSceneActive()); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			foreach (var s in StandIn.loadedScenes) if (s.handle == scene.handle) { StandIn.activeScene = s; return true; }
-			return false;
-		}
 		public static Scene GetSceneAt(int index) { return new Scene(StandIn.loadedScenes[index]); }
 		public static Scene GetSceneByName(string name)
 		{
 			foreach (var s in StandIn.loadedScenes) if (s.name == name) return new Scene(s);
 			return default(Scene);
 		}
-		public static Scene GetSceneByBuildIndex(int buildIndex)
-		{
-			foreach (var s in StandIn.loadedScenes) if (s.buildIndex == buildIndex) return new Scene(s);
-			return default(Scene);
-		}
-
-		// The load happens at the end of this frame.
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Queue(StandIn.FindScene(sceneName), sceneName, mode); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Queue(ByIndex(sceneBuildIndex), "#" + sceneBuildIndex, mode); }
 
 		// Done at the end of this frame (later if allowSceneActivation is false).
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(StandIn.FindScene(sceneName), sceneName, mode); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(ByIndex(sceneBuildIndex), "#" + sceneBuildIndex, mode); }
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return QueueUnload(GetSceneByName(sceneName), sceneName); }
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return QueueUnload(GetSceneByBuildIndex(sceneBuildIndex), "#" + sceneBuildIndex); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return QueueUnload(scene, scene.name); }
 
 		static StandIn.SceneEntry ByIndex(int i) { StandIn.SceneEntry e; return StandIn.registeredScenes.TryGetValue(i, out e) ? e : null; }
 

@@ -39,7 +39,6 @@ namespace UnityEngine
 			resources.Clear(); registeredScenes.Clear(); allScenes.Clear(); loadedScenes.Clear();
 			activeScene = buildingScene = null;
 			_ddol = null;
-			SceneManager.ClearEvents();
 			DG.Tweening.DOTween.KillAll();
 			Input.Reset();
 			Physics2D.Reset();
@@ -51,8 +50,6 @@ namespace UnityEngine
 			Screen.w = 1080; Screen.h = 1920;
 			Application.systemLanguage = SystemLanguage.English;
 		}
-
-		public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; }
 
 		public static void RegisterScene(int buildIndex, string name, Action build)
 		{
@@ -130,7 +127,7 @@ namespace UnityEngine
 					var m = mb.msgs.Start;
 					if (m == null) continue;
 					var r = Life.Call(mb, m) as System.Collections.IEnumerator;
-					if (r != null && !mb.destroyed && mb.go.activeInHierarchy) Coroutines.Start(mb, r, null);
+					if (r != null && !mb.destroyed && mb.go.activeInHierarchy) Coroutines.Start(mb, r);
 				}
 			}
 
@@ -179,7 +176,6 @@ namespace UnityEngine
 			allObjects.RemoveAll(g => g.destroyed);
 
 			Time.t += frameTime * Time.timeScale;
-			Time.ut += frameTime;
 			Time.frameCount++;
 		}
 

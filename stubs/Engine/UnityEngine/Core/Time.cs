@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static double t, ut, fixedT, nextFixed, levelLoadT;   // scaled, unscaled, current/last fixed step, next fixed step, last single load
+		internal static double t, fixedT, nextFixed;   // scaled, current/last fixed step, next fixed step
 		internal static bool inFixed;
 		static float _timeScale = 1f;
 
@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			t = ut = fixedT = nextFixed = levelLoadT = 0;
+			t = fixedT = nextFixed = 0;
 			inFixed = false;
 			_timeScale = 1f;
 			fixedDeltaTime = 0.02f;
@@ -22,12 +22,7 @@ namespace UnityEngine
 		public static float time { get { return (float)now; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : StandIn.frameTime * _timeScale; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return (float)fixedT; } }
-		public static float unscaledTime { get { return (float)ut; } }
-		public static float unscaledDeltaTime { get { return StandIn.frameTime; } }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = value; } }
 		public static int frameCount { get; internal set; }
-		public static float realtimeSinceStartup { get { return (float)ut; } }
-		public static float timeSinceLevelLoad { get { return (float)(now - levelLoadT); } }
 	}
 }

@@ -63,26 +63,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex()
-		{
-			if (_parent != null) return _parent.children.IndexOf(this);
-			return go.sceneData != null ? go.sceneData.roots.IndexOf(go) : 0;
-		}
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent != null) Move(_parent.children, this, index);
-			else if (go.sceneData != null) Move(go.sceneData.roots, go, index);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		static void Move<T>(List<T> list, T item, int index)
-		{
-			list.Remove(item);
-			list.Insert(index < 0 ? 0 : index > list.Count ? list.Count : index, item);
-		}
-
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-
 		// Children by index, as Unity's enumerator does (a child removed while enumerating shifts the rest).
 		public IEnumerator GetEnumerator()
 		{
@@ -111,10 +91,6 @@ namespace UnityEngine
 		public Vector3 localScale { get { return ls; } set { ls = value; MarkChanged(); } }
 		public Vector3 lossyScale { get { return _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls); } }
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
 		internal void SetWorldScale(Vector3 ws)
 		{
 			if (_parent == null) { localScale = ws; return; }
@@ -127,37 +103,18 @@ namespace UnityEngine
 			var q = GetLocalPosition() + lr * Vector3.Scale(ls, p);
 			return _parent == null ? q : _parent.TransformPoint(q);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var q = _parent == null ? p : _parent.InverseTransformPoint(p);
 			q = Quaternion.Inverse(lr) * (q - GetLocalPosition());
 			return new Vector3(ls.x != 0f ? q.x / ls.x : q.x, ls.y != 0f ? q.y / ls.y : q.y, ls.z != 0f ? q.z / ls.z : q.z);
 		}
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
 			var q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotation = lr * q;
 			else { var r = rotation; rotation = r * (Quaternion.Inverse(r) * q * r); }
-		}
-		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition)
-		{
-			var d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, Vector3.up);
 		}
 
 		internal void MarkChanged()
@@ -173,8 +130,6 @@ namespace UnityEngine
 	// A Transform for UI: the rect follows the parent rect, the anchors, sizeDelta and pivot.
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f), _pivot = new Vector2(0.5f, 0.5f);
 		Vector2 _anchoredPosition, _sizeDelta = new Vector2(100f, 100f);
 
@@ -242,24 +197,6 @@ namespace UnityEngine
 			var a = AnchorReference();
 			_anchoredPosition = new Vector2(v.x - a.x, v.y - a.y);
 			lp.z = v.z;
-		}
-
-		// Bottom-left, top-left, top-right, bottom-right in world space.
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			var r = rect;
-			fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
-			fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
-			fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
-			fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			var p = ParentSize();
-			if (axis == Axis.Horizontal) _sizeDelta.x = size - p.x * (_anchorMax.x - _anchorMin.x);
-			else _sizeDelta.y = size - p.y * (_anchorMax.y - _anchorMin.y);
-			MarkChanged();
 		}
 
 		internal override void CopyTo(Transform dst)

@@ -16,8 +16,6 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", "",
 		};
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -26,23 +24,6 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;
 			return Array.IndexOf(layerNames, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= layerNames.Length) return "";
-			return layerNames[layer];
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine audio (Unity engine): AudioSource, AudioClip and AudioListener as state only (no sound); playback time follows scaled time.
-using UnityEngine.Audio;
-
+// Stand-in for UnityEngine audio (Unity engine): AudioSource and AudioClip as state only (no sound); playback time follows scaled time.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -17,17 +15,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
-	}
-
 	// Playing from Play (after any delay) until the clip's length has passed at the current pitch, or for ever
 	// when looping; one-shots count too. With playOnAwake and a clip it starts when it is first looked at.
 	public class AudioSource : Behaviour
 	{
-		float start = -1f, end = -1f, oneShotEnd = -1f, pausedAt = -1f;
+		float start = -1f, end = -1f, oneShotEnd = -1f;
 		bool started;
 
 		public AudioClip clip { get; set; }
@@ -35,39 +27,22 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public int priority { get; set; } = 128;
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
-		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		public bool isPlaying
 		{
 			get
 			{
 				Autoplay();
-				if (pausedAt >= 0f) return false;
 				float now = Time.time;
 				return (start >= 0f && now >= start && (loop || now < end)) || now < oneShotEnd;
-			}
-		}
-
-		// Seconds into the clip.
-		public float time
-		{
-			get
-			{
-				Autoplay();
-				float now = pausedAt >= 0f ? pausedAt : Time.time;
-				if (start < 0f || now < start || clip == null || clip.length <= 0f) return 0f;
-				float t = (now - start) * Mathf.Abs(pitch);
-				return loop ? t % clip.length : Mathf.Min(t, clip.length);
 			}
 		}
 
 		public void Play() { PlayDelayed(0f); }
 		public void PlayDelayed(float delay)
 		{
-			started = true; pausedAt = -1f;
+			started = true;
 			if (clip == null) { start = end = -1f; return; }
 			start = Time.time + delay; end = start + Length();
 		}
@@ -77,15 +52,7 @@ namespace UnityEngine
 			started = true;
 			if (clip != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length / Speed());
 		}
-		public void Stop() { started = true; start = end = oneShotEnd = pausedAt = -1f; }
-		public void Pause() { if (isPlaying) pausedAt = Time.time; }
-		public void UnPause()
-		{
-			if (pausedAt < 0f) return;
-			float d = Time.time - pausedAt;
-			start += d; end += d; if (oneShotEnd >= 0f) oneShotEnd += d;
-			pausedAt = -1f;
-		}
+		public void Stop() { started = true; start = end = oneShotEnd = -1f; }
 
 		float Speed() { float p = Mathf.Abs(pitch); return p > 0f ? p : float.Epsilon; }
 		float Length() { return clip != null ? clip.length / Speed() : 0f; }

@@ -31,18 +31,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds
-		{
-			get
-			{
-				Vector2 c, h; bool circle;
-				Shape(out c, out h, out circle);
-				return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(h.x * 2f, h.y * 2f, 0f));
-			}
-		}
-
-		public bool OverlapPoint(Vector2 point) { return Physics2D.Contains(this, point); }
-
 		// World-space shape: centre and half extents (a circle has half = (r, r)).
 		internal void Shape(out Vector2 center, out Vector2 half, out bool circle)
 		{
@@ -91,17 +79,10 @@ namespace UnityEngine
 		internal Vector2 target;
 
 		public Vector2 velocity { get; set; }
-		public Vector2 linearVelocity { get { return velocity; } set { velocity = value; } }
-		public float angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
 		public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
 		public bool simulated { get; set; } = true;
-		public bool isKinematic
-		{
-			get { return bodyType == RigidbodyType2D.Kinematic; }
-			set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-		}
 
 		public Vector2 position
 		{
@@ -128,8 +109,6 @@ namespace UnityEngine
 		public Vector2 centroid { get; set; }
 		public float distance { get; set; }
 		public float fraction { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
@@ -137,7 +116,6 @@ namespace UnityEngine
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public float separation { get; internal set; }
 		public Collider2D collider { get; internal set; }
 		public Collider2D otherCollider { get; internal set; }
 	}
@@ -149,8 +127,6 @@ namespace UnityEngine
 		public Collider2D otherCollider { get; internal set; }
 		public Rigidbody2D rigidbody { get; internal set; }
 		public Rigidbody2D otherRigidbody { get; internal set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public ContactPoint2D[] contacts { get; internal set; }
 		public Vector2 relativeVelocity { get; internal set; }
 	}
@@ -159,7 +135,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		const float skin = 0.001f;          // gap left when a body is stopped by a collider
 		const float contactOffset = 0.01f;  // bodies this close count as touching
@@ -170,18 +145,6 @@ namespace UnityEngine
 		{
 			return OverlapAll(point, new Vector2(radius, radius), true, layerMask);
 		}
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			var r = OverlapCircleAll(point, radius, layerMask); return r.Length > 0 ? r[0] : null;
-		}
-		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapAll(point, Vector2.zero, true, layerMask);
-		}
-		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapAll(point, size * 0.5f, false, layerMask);
-		}
 
 		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -190,18 +153,6 @@ namespace UnityEngine
 		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return CastAll(origin, radius, direction, distance, layerMask);
-		}
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			var all = RaycastAll(origin, direction, distance, layerMask); return all.Length > 0 ? all[0] : default(RaycastHit2D);
-		}
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return CastAll(origin, 0f, direction, distance, layerMask);
-		}
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
-		{
-			return CastAll(start, 0f, end - start, (end - start).magnitude, layerMask);
 		}
 
 		static bool InMask(Collider2D c, int mask) { return (mask & (1 << c.gameObject.layer)) != 0; }
@@ -259,8 +210,6 @@ namespace UnityEngine
 			c.Shape(out p.center, out p.half, out p.circle);
 			return p;
 		}
-
-		internal static bool Contains(Collider2D c, Vector2 point) { return Overlaps(Place(c), point, Vector2.zero, true, 0f); }
 
 		// Does the placed collider overlap the shape (centre, half extents, circle or box), allowing a gap of tol?
 		static bool Overlaps(Placed c, Vector2 p, Vector2 half, bool circle, float tol)

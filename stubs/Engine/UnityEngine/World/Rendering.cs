@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		public bool orthographic { get; set; } = true;   // a 2D project's camera
 		public float orthographicSize { get; set; } = 5f;
-		public Color backgroundColor { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		// The first enabled camera tagged "MainCamera", else the first enabled camera.
@@ -108,10 +106,6 @@ namespace UnityEngine
 		Material[] shared = new Material[0];
 		bool instanced;
 
-		public bool enabled { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		public Material sharedMaterial
@@ -141,14 +135,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshRenderer : Renderer { }
-
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 		public Vector2 size { get; set; }
 		public override Bounds bounds
 		{
@@ -166,29 +156,15 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
 	}
 
 	// Alive from Play (or, with playOnAwake, from when it is first looked at) for duration + startLifetime
 	// in scaled time, or for ever while looping.
 	public class ParticleSystem : Component
 	{
-		public struct MainModule
-		{
-			readonly ParticleSystem ps;
-			internal MainModule(ParticleSystem ps) { this.ps = ps; }
-			public float duration { get { return ps.duration; } set { ps.duration = value; } }
-			public bool loop { get { return ps.loop; } set { ps.loop = value; } }
-			public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
-			public float startLifetimeMultiplier { get { return ps.lifetime; } set { ps.lifetime = value; } }
-		}
-
 		float duration = 5f, lifetime = 5f, emitEnd = -1f, aliveEnd = -1f;
 		bool loop = true, playOnAwake = true, started;
 
-		public MainModule main { get { return new MainModule(this); } }
-
-		public bool isPlaying { get { Autoplay(); return loop ? emitEnd < 0f && aliveEnd >= 0f : Time.time < emitEnd; } }
 		public bool IsAlive(bool withChildren = true)
 		{
 			Autoplay();
@@ -201,8 +177,6 @@ namespace UnityEngine
 		}
 
 		public void Play() { started = true; emitEnd = loop ? -1f : Time.time + duration; aliveEnd = Time.time + duration + lifetime; }
-		// Emission stops; particles already out live on.
-		public void Stop() { started = true; if (isPlaying) { emitEnd = Time.time; aliveEnd = Time.time + lifetime; } }
 
 		void Autoplay() { if (!started && playOnAwake) Play(); started = true; }
 	}

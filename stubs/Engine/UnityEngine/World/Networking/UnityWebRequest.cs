@@ -14,7 +14,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public Dictionary<string, string> headers
 		{
@@ -52,7 +51,7 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+		public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
 		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -71,10 +70,8 @@ namespace UnityEngine.Networking
 		public string error { get; private set; }
 		public Result result { get; private set; } = Result.InProgress;
 		public bool isNetworkError { get { return result == Result.ConnectionError; } }
-		public bool isHttpError { get { return result == Result.ProtocolError; } }
 		[Obsolete("UnityWebRequest.isError has been renamed to isNetworkError for clarity.")]
 		public bool isError { get { return isNetworkError; } }
-		public bool isDone { get { Poll(); return op != null && op.isDone; } }
 
 		public static UnityWebRequest Post(string uri, WWWForm formData)
 		{

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI (Unity UI): graphics and controls as state only (no rendering, no layout).
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -9,52 +8,20 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
-		public virtual bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 	}
 
-	public abstract class MaskableGraphic : Graphic
+	public class Image : Graphic
 	{
-		public bool maskable { get; set; } = true;
-	}
-
-	public class Image : MaskableGraphic
-	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
 		float m_FillAmount = 1f;
-		Sprite m_OverrideSprite;
 
 		public Sprite sprite { get; set; }
-		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
-		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-		public int fillOrigin { get; set; }
-		public bool fillClockwise { get; set; } = true;
-		public bool preserveAspect { get; set; }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-
-		// Size of the sprite in canvas units (reference 100 pixels per unit).
-		public void SetNativeSize()
-		{
-			var s = overrideSprite;
-			if (s == null || rectTransform == null) return;
-			rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height) * (100f / s.pixelsPerUnit);
-		}
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-	}
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public virtual string text { get; set; } = "";
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Selectable : UIBehaviour
@@ -97,41 +64,15 @@ namespace UnityEngine.UI
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
 		bool m_IsOn;
-		ToggleGroup m_Group;
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				if (m_Group != null) m_Group.UnregisterToggle(this);
-				m_Group = value;
-				if (m_Group != null)
-				{
-					m_Group.RegisterToggle(this);
-					if (m_IsOn) m_Group.NotifyToggleOn(this);
-				}
-			}
-		}
 
 		void Set(bool value, bool sendCallback)
 		{
 			if (m_IsOn == value) return;
 			m_IsOn = value;
-			// In an active group the last toggle on stays on unless the group allows switching off.
-			if (m_Group != null && m_Group.IsActive() && IsActive())
-			{
-				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-				{
-					m_IsOn = true;
-					m_Group.NotifyToggleOn(this, sendCallback);
-				}
-			}
 			if (sendCallback) onValueChanged.Invoke(m_IsOn);
 		}
 
@@ -143,30 +84,8 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		readonly List<Toggle> m_Toggles = new List<Toggle>();
-
-		public bool allowSwitchOff { get; set; }
-
-		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
-		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
-		public bool AnyTogglesOn() { return m_Toggles.Exists(t => t != null && t.isOn); }
-
-		// Turns every other toggle of the group off.
-		public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-		{
-			foreach (var t in m_Toggles.ToArray())
-			{
-				if (t == null || t == toggle) continue;
-				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-			}
-		}
-	}
-
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 
@@ -175,8 +94,6 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public int characterLimit { get; set; }
-		public ContentType contentType { get; set; }
-		public bool isFocused { get; private set; }
 
 		public string text
 		{
@@ -190,17 +107,11 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(m_Text);
 			}
 		}
-
-		public void ActivateInputField() { isFocused = true; }
 	}
 
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-		public ScaleMode uiScaleMode { get; set; }
 		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-		public float matchWidthOrHeight { get; set; }
 	}
 }
 
@@ -208,8 +119,6 @@ namespace UnityEngine
 {
 	public class Canvas : Behaviour
 	{
-		public int sortingOrder { get; set; }
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public class CanvasGroup : Behaviour
