@@ -63,6 +63,11 @@ namespace SyvoNo.Triglav
             initialized = true;
         }
 
+        private void OnDestroy()
+        {
+            initialized = false;
+        }
+
         public static UIState getUIState()
         {
             if (_instance.isDeadCoverOpen)
