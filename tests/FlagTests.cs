@@ -223,7 +223,7 @@ namespace SyvoNo.Triglav.Tests
 			ev.AddListener(On<FlagAction_SetEnable>(x => x.targets = new[] { new FlagAction_SetEnable.FlagAction_SetEnable_DataSet { target = behaviour, enable = false } }).doSetEnableAction);
 			ev.AddListener(On<FlagAction_SetEnableCollider>(x => x.targets = new[] { new FlagAction_SetEnableCollider.FlagAction_SetEnableCollider_DataSet { target = collider, enable = false } }).doSetEnableColliderAction);
 			ev.AddListener(On<FlagAction_SetTransform>(x => x.targets = new[] { new FlagAction_SetTransform.FlagAction_SetTransform_DataSet
-				{ target = a.transform, setPosition = true, position = new Vector3(10f, 20f, 0f), setScale = true, localScale = new Vector3(2f, 2f, 1f) } }).doSetTransformAction);
+				{ target = a.transform, setPosition = true, position = new Vector3(10f, 20f, 0f), setRotation = true, rotationEulerAngles = new Vector3(0f, 0f, 90f), setScale = true, localScale = new Vector3(2f, 2f, 1f) } }).doSetTransformAction);
 			ev.AddListener(On<FlagAction_Destroy>(x => x.targets = new[] { new FlagAction_Destroy.FlagAction_Destroy_DataSet { target = doomed },
 				new FlagAction_Destroy.FlagAction_Destroy_DataSet { targetFindRoot = stage.transform, targetPath = "Found" } }).doDestroyAction);
 			ev.AddListener(On<FlagAction_DestroyChilds>(x => x.targets = new[] { holder.transform }).doDestroyAction);
@@ -243,6 +243,7 @@ namespace SyvoNo.Triglav.Tests
 			Assert.True(!a.activeSelf && b.activeSelf);
 			Assert.False(behaviour.enabled || collider.enabled);
 			Assert.Equal(new Vector3(10f, 20f, 0f), a.transform.localPosition);
+			Assert.Equal(90f, a.transform.localEulerAngles.z, 3);   // set once, not turned again
 			Assert.Equal(new Vector3(2f, 2f, 1f), a.transform.localScale);
 			Assert.True(doomed == null && found == null);
 			Assert.Equal(0, holder.transform.childCount);

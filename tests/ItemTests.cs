@@ -289,6 +289,7 @@ namespace SyvoNo.Triglav.Tests
 		[InlineData("Elixir+", null, false)]
 		[InlineData("Elixir-", "", true)]
 		[InlineData(null, "Nostrum+,Key+", true)]
+		[InlineData("", "Nostrum+,Key+", true)]   // an inspector's empty OR list is no OR condition
 		[InlineData(null, "Nostrum+,Elixir+", false)]
 		[InlineData("Elixir+", "Nostrum+", false)]
 		[InlineData("Key+", "Elixir-", true)]

@@ -224,6 +224,7 @@ namespace SyvoNo.Triglav.Tests
 			Assert.Equal(new[] { "Alice" }, Gatekeeper.loadCharactersSummury().characters.Keys);
 			Assert.Equal("Alice", Gatekeeper.loadCharacterData(alice.id).name);
 			Assert.Equal(5, Gatekeeper.loadUserCommonStatus().gemCount);
+			Assert.Equal(5, Universe.getGemCount());   // Universe reads the downloaded status again
 			Assert.Contains("x01_150", Decrypted(storageKey));
 		}
 

@@ -348,6 +348,7 @@ namespace SyvoNo.Triglav
             loadCharactersSummury();
             saveCharactersSummury();
             saveUserCommonStatus(dataSet.status);
+            Universe.characterSlotCount = Universe.storageSlotCount = Universe.gem = null;
             saveStorageItemsJson(CommonHelper.listConvertToJson(dataSet.storage));
             savePatched(dataSet.patched);
 

@@ -33,7 +33,6 @@ namespace SyvoNo.Triglav {
               } else {
                 item.target.eulerAngles = item.rotationEulerAngles;
               }
-              item.target.Rotate (item.rotationEulerAngles, item.rotationRelativeTo);
             }
             if (item.setScale) {
               item.target.localScale = item.localScale;

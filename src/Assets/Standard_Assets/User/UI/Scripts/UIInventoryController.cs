@@ -419,7 +419,7 @@ public class UIInventoryController : MonoBehaviour
     private static bool orCheckItems(ItemCheckDataSet[] ids)
     {
         bool result = false;
-        if (ids != null)
+        if (ids != null && ids.Length > 0)
         {
             int checkLen = ids.Length;
             if (checkLen > 0)
