@@ -158,6 +158,8 @@ namespace SyvoNo.Triglav.Example
 			info.nameText = MakeText("NameText", go);
 			info.statsText = MakeText("StatsText", go);
 			info.getButton = MakeButton("GetButton", go);
+			info.tradeButton = MakeButton("TradeButton", go);
+			MakeText("Text", info.tradeButton.gameObject);
 			MakeButton("CloseButton", go, info.doClose);
 			return info;
 		}
@@ -172,6 +174,7 @@ namespace SyvoNo.Triglav.Example
 			MakeImage("Icon", row);
 			MakeText("NameText", row);
 			MakeText("PriceText", row);
+			row.AddComponent<Button>();   // a tap opens the good's item info
 			row.SetActive(false);
 			shop.itemRowTemp = row;
 			MakeButton("CloseButton", go, shop.doClose);
@@ -187,6 +190,7 @@ namespace SyvoNo.Triglav.Example
 			var row = MakeUI("ItemRow", go);
 			MakeImage("Icon", row);
 			MakeText("NameText", row);
+			row.AddComponent<Button>();   // a tap opens the kept item's info
 			row.SetActive(false);
 			storage.itemRowTemp = row;
 			MakeButton("CloseButton", go, storage.doClose);

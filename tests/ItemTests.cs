@@ -1,6 +1,7 @@
 // Items: the item table, the inventory, item info, treasure boxes, shop, storage and drops, run in the System scene
 // that the example's builders make, with a character saved through Gatekeeper and loaded as the Load scene does.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SyvoNo.Triglav.Example;
@@ -281,6 +282,147 @@ namespace SyvoNo.Triglav.Tests
 		{
 			return spec == null ? null : spec.Split(',', StringSplitOptions.RemoveEmptyEntries)
 				.Select(s => new ItemCheckDataSet { itemName = s.TrimEnd('+', '-'), isPossession = s.EndsWith("+") }).ToArray();
+		}
+
+		// The rows of an open shop or storage list, once the rows it replaced are gone.
+		static GameObject[] Rows(Transform list)
+		{
+			StandIn.Run(1);
+			return list.Cast<Transform>().Select(t => t.gameObject).ToArray();
+		}
+
+		// Opens the item info as a player would (a tap on a shop or storage row, a hold on an inventory slot) and
+		// taps its trade button; the info panel as the tap left it.
+		static UIItemInfoPanelController Trade(GameObject rowOrSlot, string expectedAction = null)
+		{
+			var info = UIItemInfoPanelController.instance;
+			if (rowOrSlot.GetComponent<ItemController>() == null) Assert.True(Driver.Tap(rowOrSlot));
+			else { Driver.Hold(rowOrSlot, 1f); StandIn.Run(2); }
+			Assert.True(info.isOpen && info.tradeButton.gameObject.activeSelf);
+			if (expectedAction != null) Assert.Equal(expectedAction, info.tradeButton.GetComponentInChildren<Text>().text);
+			Driver.Tap(info.tradeButton);
+			return info;
+		}
+
+		[Fact]
+		public void Job_Shop_BuyingAGoodPaysItsPriceAndTakesItOffTheList()
+		{
+			var player = Boot(Universe.PlayerClass.Sword);
+			player.stats.gold.write(100);
+			var shop = UIShopPanelController.instance;
+			WalkTo(TriglavScenes.Floor01Shopper, () => shop.isOpen, "the shop");
+			var nostrum = Rows(shop.listContent).Single(r => r.GetComponentInChildren<Text>().text == "Nostrum");
+			var info = Trade(nostrum, "Buy 20");
+			Assert.Equal((ItemInfoRequestOwer.UIShopPanel, true), (info.owner, info.isPanelItem));
+			Assert.False(info.isOpen);
+			Assert.Equal(80, player.stats.gold.read());
+			Assert.Equal("x01_150", Slot(5).itemID);
+			Assert.Equal(5, Rows(shop.listContent).Length);
+			Assert.DoesNotContain(shop.shopItems, s => s.itemID == "x01_150");
+
+			shop.shopper.isInfinitySupply = true;   // an endless supply keeps the good on the list
+			Trade(Rows(shop.listContent).Single(r => r.GetComponentInChildren<Text>().text == "Puppet"), "Buy 60");
+			Assert.Equal(20, player.stats.gold.read());
+			Assert.Equal("puppet01_100", Slot(6).itemID);
+			Assert.Equal(5, Rows(shop.listContent).Length);
+			Assert.Equal((2, 80L), (PlayerController.getRecord().buyItems, PlayerController.getRecord().totalBuyGold));
+		}
+
+		[Fact]
+		public void Job_Shop_SellingASlotGivesItsSellPrice_SavedOnTheFloorChange()
+		{
+			var player = Boot(Universe.PlayerClass.Sword);
+			var shop = UIShopPanelController.instance;
+			WalkTo(TriglavScenes.Floor01Shopper, () => shop.isOpen, "the shop");
+			var info = Trade(Slot(3).gameObject, "Sell 10");
+			Assert.Equal((ItemInfoRequestOwer.UIShopPanel, false, 3), (info.owner, info.isPanelItem, info.slotIndex));
+			Assert.False(info.isOpen);
+			Trade(Slot(2).gameObject, "Sell 30");   // the equipped armor comes off as it goes
+			Assert.Equal(new[] { "sword01_100", "shield01_100", "", "", "puppet01_100" }, Ids().Take(5));
+			Assert.Equal(0, UIInventoryController.instance.getEquipCount(ItemType.Armor));
+			Assert.Equal(40, player.stats.gold.read());
+			Assert.Equal((2, 40L), (PlayerController.getRecord().sellItems, PlayerController.getRecord().totalSellGold));
+
+			Assert.True(Driver.Tap(shop.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton")));
+			WalkTo(TriglavScenes.Floor01Jump, () => FloorController.currentFloorName == "floor02" && !FloorController.isLoading, "the jump to floor02");
+			var saved = Gatekeeper.loadCharacterData(Id);
+			Assert.Equal((40L, 2, 40L), (saved.gold, saved.records.sellItems, saved.records.totalSellGold));
+			Assert.Equal(Ids(), saved.items.Select(i => i ?? string.Empty).ToArray());
+		}
+
+		[Fact]
+		public void Job_Storage_PuttingSlotsIn_SavedForEveryCharacter()
+		{
+			Boot(Universe.PlayerClass.Sword);
+			Gatekeeper.saveStorageItems(new List<StorageDataSet> { new StorageDataSet("helm01_100") });
+			var storage = UIStoragePanelController.instance;
+			WalkTo(TriglavScenes.Floor01Storage, () => storage.isOpen, "the storage");
+			var info = Trade(Slot(0).gameObject, "Put in");
+			Assert.Equal((ItemInfoRequestOwer.UIStoragePanel, false), (info.owner, info.isPanelItem));
+			Trade(Slot(2).gameObject, "Put in");
+			Assert.Equal(new[] { "", "shield01_100", "" }, Ids().Take(3));
+			Assert.Equal(new[] { "Leather Helm", "Leather Armor", "Short Sword" }, Rows(storage.listContent).Select(r => r.GetComponentInChildren<Text>().text));
+			var saved = new List<StorageDataSet>();
+			Gatekeeper.loadStorageItems(saved);
+			Assert.Equal(new[] { "armor01_100", "helm01_100", "sword01_100" }, saved.Select(s => s.itemID).OrderBy(i => i));
+		}
+
+		[Fact]
+		public void Job_Storage_TakingKeptItemsOutIntoEmptySlots()
+		{
+			Boot(Universe.PlayerClass.Dagger);
+			Gatekeeper.saveStorageItems(new[] { "ring01_101", "x01_153", "helm01_100" }.Select(id => new StorageDataSet(id)).ToList());
+			var storage = UIStoragePanelController.instance;
+			WalkTo(TriglavScenes.Floor01Storage, () => storage.isOpen, "the storage");
+			var info = Trade(Rows(storage.listContent)[0], "Take out");   // Elixir
+			Assert.Equal((ItemInfoRequestOwer.UIStoragePanel, true, 0), (info.owner, info.isPanelItem, info.slotIndex));
+			Trade(Rows(storage.listContent)[1], "Take out");   // Ring of Strength
+			Assert.Equal(new[] { "x01_153", "ring01_101" }, Ids().Skip(5).Take(2));
+			Assert.Equal(new[] { "Leather Helm" }, Rows(storage.listContent).Select(r => r.GetComponentInChildren<Text>().text));
+			var saved = new List<StorageDataSet>();
+			Gatekeeper.loadStorageItems(saved);
+			Assert.Equal(new[] { "helm01_100" }, saved.Select(s => s.itemID));
+		}
+
+		// Nothing changes hands: short of gold, a full inventory, a locked slot, an item the storage refuses, a full storage.
+		[Fact]
+		public void Rule_TradesRefused()
+		{
+			var items = new[] { "sword01_100", "puppet01_100" }.Concat(Enumerable.Repeat("x01_156", 9)).ToArray();
+			var player = Boot(Universe.PlayerClass.Sword, items, locks: new[] { true });
+			var shop = UIShopPanelController.instance;
+			WalkTo(TriglavScenes.Floor01Shopper, () => shop.isOpen, "the shop");
+			var info = Trade(Rows(shop.listContent)[0]);   // no gold
+			Assert.True(info.isOpen);
+			Assert.Equal("", Slot(11).itemID);
+			player.stats.gold.write(1000);
+			int price = shop.getPrice(0);
+			Trade(Rows(shop.listContent)[0]);   // bought into the last empty slot
+			Trade(Rows(shop.listContent)[0]);   // no empty slot
+			Assert.True(info.isOpen);
+			Assert.Equal(1000 - price, player.stats.gold.read());
+			Trade(Slot(0).gameObject);   // locked
+			Assert.False(info.tradeButton.interactable);
+			Assert.True(info.isOpen);
+			items = Ids();
+			Assert.Equal("sword01_100", items[0]);
+			Assert.Equal((1, 0), (PlayerController.getRecord().buyItems, PlayerController.getRecord().sellItems));
+			Assert.True(Driver.Tap(info.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton")));
+			Assert.True(Driver.Tap(shop.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton")));
+
+			Gatekeeper.saveStorageItems(Enumerable.Repeat("x01_153", 14).Select(id => new StorageDataSet(id)).ToList());
+			var storage = UIStoragePanelController.instance;
+			WalkTo(TriglavScenes.Floor01Storage, () => storage.isOpen, "the storage");
+			Trade(Rows(storage.listContent)[0]);   // no empty slot
+			Trade(Slot(0).gameObject);   // locked
+			Trade(Slot(1).gameObject);   // a puppet can't be kept
+			Assert.Equal(items, Ids());
+			Trade(Slot(2).gameObject);   // the 15th fills the storage
+			Trade(Slot(3).gameObject);
+			Assert.Equal(new[] { "", "x01_156" }, Ids().Skip(2).Take(2));
+			var saved = new List<StorageDataSet>();
+			Gatekeeper.loadStorageItems(saved);
+			Assert.Equal(15, saved.Count);
 		}
 
 		// checkItems: any of the OR list and all of the AND list (each a possession or an absence); none given passes.

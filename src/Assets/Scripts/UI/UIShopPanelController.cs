@@ -35,12 +35,7 @@ namespace SyvoNo.Triglav
         {
             this.shopper = shopper;
             shopItems = ItemLiblary.instance.getShopItems(shopParams);
-
-            CommonHelper.AllDestroyChilds(listContent);
-            foreach (var shopItem in shopItems)
-            {
-                addRow(shopItem);
-            }
+            refreshList();
 
             isOpen = true;
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), true);
@@ -54,16 +49,71 @@ namespace SyvoNo.Triglav
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), false);
         }
 
-        private void addRow(ShopPriceDataSet shopItem)
+        public int getPrice(int index)
         {
+            return shopItems[index].sellPrice * shopItems[index].priceMultiplier;
+        }
+
+        /// <summary>
+        /// 購入: 代金を払って空きスロットへ (在庫無限でなければ一覧から消える)
+        /// </summary>
+        public bool doBuy(int index)
+        {
+            int price = getPrice(index);
+            var gold = PlayerController.instance.stats.gold;
+            if (gold.read() < price || !UIInventoryController.itemEnterEmptySlot(shopItems[index].itemID))
+            {
+                return false;
+            }
+            gold.sub(price);
+            CharacterRecordData.doIncPlayerRecordBuyItems();
+            CharacterRecordData.doAddPlayerRecordBuyGold(price);
+            if (!shopper.isInfinitySupply)
+            {
+                shopItems.RemoveAt(index);
+                refreshList();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 売却: スロットのアイテムを売って代金を受け取る
+        /// </summary>
+        public bool doSell(int slotIndex)
+        {
+            int price = UIInventoryController.getSellPrice(slotIndex);
+            if (price < 0)
+            {
+                return false;
+            }
+            UIInventoryController.removeItem(slotIndex);
+            PlayerController.instance.stats.gold.add(price);
+            CharacterRecordData.doIncPlayerRecordSellItems();
+            CharacterRecordData.doAddPlayerRecordSellGold(price);
+            return true;
+        }
+
+        private void refreshList()
+        {
+            CommonHelper.AllDestroyChilds(listContent);
+            for (int i = 0; i < shopItems.Count; ++i)
+            {
+                addRow(i);
+            }
+        }
+
+        private void addRow(int index)
+        {
+            var shopItem = shopItems[index];
             var itemStats = ItemLiblary.instance.items[shopItem.itemID].getItemStats(PlayerController.instance.playerClass);
             var row = Instantiate(itemRowTemp, listContent, false) as GameObject;
             row.SetActive(true);
 
             var texts = row.GetComponentsInChildren<Text>();
             ItemLiblary.setItemDispName(texts[0], itemStats);
-            texts[1].text = (shopItem.sellPrice * shopItem.priceMultiplier).ToString("#,0");
+            texts[1].text = getPrice(index).ToString("#,0");
             StartCoroutine(UIRoot.loadItemIcon(itemStats.iconName, row.GetComponentInChildren<Image>()));
+            row.GetComponent<Button>().onClick.AddListener(() => UIItemInfoPanelController.instance.open(shopItem.itemID, ItemInfoRequestOwer.UIShopPanel, index, true, false));
         }
     }
 }

@@ -36,14 +36,8 @@ namespace SyvoNo.Triglav
         {
             this.storage = storage;
             Gatekeeper.loadStorageItems(storageItems);
-            storageItems.Sort();
             slotCount = Universe.getStorageSlotCount();
-
-            CommonHelper.AllDestroyChilds(listContent);
-            for (int i = 0; i < storageItems.Count && i < slotCount; ++i)
-            {
-                addRow(storageItems[i]);
-            }
+            refreshList();
 
             isOpen = true;
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), true);
@@ -57,14 +51,58 @@ namespace SyvoNo.Triglav
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), false);
         }
 
-        private void addRow(StorageDataSet storageItem)
+        /// <summary>
+        /// 預ける: スロットのアイテムを預かり所へ
+        /// </summary>
+        public bool doPutIn(int slotIndex)
         {
+            string itemID = UIInventoryController.getSlot(slotIndex).itemID;
+            if (storageItems.Count >= slotCount || ItemLiblary.checkCantStorageUpload(itemID, PlayerController.instance.playerClass))
+            {
+                return false;
+            }
+            UIInventoryController.removeItem(slotIndex);
+            storageItems.Add(new StorageDataSet(itemID));
+            Gatekeeper.saveStorageItems(storageItems);
+            refreshList();
+            return true;
+        }
+
+        /// <summary>
+        /// 引き出す: 預かり所のアイテムを空きスロットへ
+        /// </summary>
+        public bool doTakeOut(int index)
+        {
+            if (!UIInventoryController.itemEnterEmptySlot(storageItems[index].itemID))
+            {
+                return false;
+            }
+            storageItems.RemoveAt(index);
+            Gatekeeper.saveStorageItems(storageItems);
+            refreshList();
+            return true;
+        }
+
+        private void refreshList()
+        {
+            storageItems.Sort();
+            CommonHelper.AllDestroyChilds(listContent);
+            for (int i = 0; i < storageItems.Count && i < slotCount; ++i)
+            {
+                addRow(i);
+            }
+        }
+
+        private void addRow(int index)
+        {
+            var storageItem = storageItems[index];
             var itemStats = ItemLiblary.instance.items[storageItem.itemID].getItemStats(PlayerController.instance.playerClass);
             var row = Instantiate(itemRowTemp, listContent, false) as GameObject;
             row.SetActive(true);
 
             ItemLiblary.setItemDispName(row.GetComponentInChildren<Text>(), itemStats);
             StartCoroutine(UIRoot.loadItemIcon(itemStats.iconName, row.GetComponentInChildren<Image>()));
+            row.GetComponent<Button>().onClick.AddListener(() => UIItemInfoPanelController.instance.open(storageItem.itemID, ItemInfoRequestOwer.UIStoragePanel, index, true, false));
         }
     }
 }

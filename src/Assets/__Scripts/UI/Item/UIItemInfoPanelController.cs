@@ -16,10 +16,13 @@ namespace SyvoNo.Triglav
         public Text statsText;
         /// <summary>宝箱から開いた時の取得ボタン</summary>
         public Button getButton;
+        /// <summary>ショップ / 預かり所から開いた時の 購入 , 売却 , 引き出す , 預ける ボタン (子の Text に動作と値段)</summary>
+        public Button tradeButton;
 
         public string itemID;
         public ItemInfoRequestOwer owner;
         public int slotIndex = -1;
+        public bool isPanelItem;
         public bool isLock;
 
         private TreasuryBoxController treasuryBox;
@@ -43,11 +46,13 @@ namespace SyvoNo.Triglav
         void OnEnable()
         {
             getButton.onClick.AddListener(onClickGet);
+            tradeButton.onClick.AddListener(onClickTrade);
         }
 
         void OnDisable()
         {
             getButton.onClick.RemoveListener(onClickGet);
+            tradeButton.onClick.RemoveListener(onClickTrade);
         }
 
         /// <summary>
@@ -57,6 +62,7 @@ namespace SyvoNo.Triglav
         public void open(string itemID, ItemInfoRequestOwer owner, int slotIndex, bool isPanelItem, bool isLock)
         {
             this.slotIndex = slotIndex;
+            this.isPanelItem = isPanelItem;
             this.isLock = isLock;
             this.treasuryBox = null;
             show(itemID, owner);
@@ -85,6 +91,11 @@ namespace SyvoNo.Triglav
             StartCoroutine(UIRoot.loadItemIcon(itemStats.iconName, icon));
 
             getButton.gameObject.SetActive(owner == ItemInfoRequestOwer.TreasuryBox);
+            tradeButton.gameObject.SetActive(owner == ItemInfoRequestOwer.UIShopPanel || owner == ItemInfoRequestOwer.UIStoragePanel);
+            tradeButton.interactable = !isLock;
+            tradeButton.GetComponentInChildren<Text>(true).text = owner != ItemInfoRequestOwer.UIShopPanel ? (isPanelItem ? "Take out" : "Put in")
+                : isPanelItem ? "Buy " + UIShopPanelController.instance.getPrice(slotIndex).ToString("#,0")
+                : "Sell " + UIInventoryController.getSellPrice(slotIndex).ToString("#,0");
 
             isOpen = true;
             CommonHelper.setEnableCanvasGroup(GetComponent<CanvasGroup>(), true);
@@ -106,6 +117,20 @@ namespace SyvoNo.Triglav
             {
                 treasuryBox.emptyEnd();
                 UITreasuryBoxViewController.instance.close();
+                doClose();
+            }
+        }
+
+        /// <summary>
+        /// ショップ: 購入 / 売却 , 預かり所: 引き出す / 預ける
+        /// </summary>
+        void onClickTrade()
+        {
+            bool done = owner == ItemInfoRequestOwer.UIShopPanel
+                ? (isPanelItem ? UIShopPanelController.instance.doBuy(slotIndex) : UIShopPanelController.instance.doSell(slotIndex))
+                : (isPanelItem ? UIStoragePanelController.instance.doTakeOut(slotIndex) : UIStoragePanelController.instance.doPutIn(slotIndex));
+            if (done)
+            {
                 doClose();
             }
         }
