@@ -187,6 +187,23 @@ namespace SyvoNo.Triglav.Tests
 			Assert.True(Vector2.Distance(Pos(enemy), home) < 40f);
 		}
 
+		// A wall (200 x 20) between them: the enemy goes round it to the player and back home, its centre never within 5 of it.
+		[Fact]
+		public void Job6_Enemy_ChasesRoundAWallAndGoesHomeRoundIt()
+		{
+			StartField();
+			PlayerController.isAutoTarget = false;
+			var home = new Vector2(0f, -130f);
+			TriglavScenes.MakeWall(Stage, "Between", new Vector2(0f, -60f), new Vector2(200f, 20f));
+			var enemy = TriglavScenes.MakeEnemy(Stage, "Guard", home);
+			enemy.stats.territoryRadius_init = 180f;   // round the wall is inside it, the player's walk up leads out of it
+			System.Func<bool, bool> clear = done => { Assert.False(Mathf.Abs(Pos(enemy).x) < 105f && Mathf.Abs(Pos(enemy).y + 60f) < 15f); return done; };
+			Driver.RunUntil(() => clear(Vector2.Distance(Pos(enemy), Pos(player)) < 40f), "the enemy round the wall", 5f);
+			Driver.TapStage(new Vector2(0f, 150f));
+			Driver.RunUntil(() => clear(enemy.targetGameObject == null), "home", 10f);
+			Assert.True(Vector2.Distance(Pos(enemy), home) < 40f);
+		}
+
 		[Fact]
 		public void Job6_Enemy_MissileShooterHitsWithItsMissileOnly()
 		{
