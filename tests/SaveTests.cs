@@ -382,12 +382,15 @@ namespace SyvoNo.Triglav.Tests
 			Assert.True(Gatekeeper.checkEnableBackupNextUpload());
 		}
 
-		[Fact]
-		public void Rule_InvalidEmailSendsNothing()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void Rule_InvalidEmailSendsNothing_ShowsError4AndFreesTheForm(bool upload)
 		{
 			var tool = OpenBackUpTool();
-			Assert.Null(Send(tool, true, "not-an-email", "secret"));
-			Assert.False(tool.upload_button.interactable);
+			Assert.Equal(tool.errorMessage4, Send(tool, upload, "not-an-email", "secret"));
+			Assert.False(tool.transform.parent.Find("interactionBlocker").gameObject.activeSelf);
+			Assert.True((upload ? tool.upload_button : tool.download_button).interactable);
 
 			var result = new BackupResultData { resultCode = 1 };
 			tool.StartCoroutine(Gatekeeper.downloadSavedDatas("not-an-email", "secret", result));

@@ -82,6 +82,7 @@ namespace SyvoNo.Triglav
         {
             if (isHoldMode)
             {
+                StopAllCoroutines();
                 doSendAbort();
             }
         }

@@ -149,9 +149,9 @@ namespace SyvoNo.Triglav
             setInteractionBlocker(true);
             setEnableUploadInteractable(false);
             string email = upload_email.text;
-            if (!CommonHelper.isValidEmail(email)) return;
+            if (!CommonHelper.isValidEmail(email)) { showInputError(true); return; }
             string pass = upload_pass.text;
-            if (pass.Length >= 250) return;
+            if (pass.Length >= 250) { showInputError(true); return; }
             StartCoroutine(uploadLoop(email, pass));
         }
 
@@ -238,9 +238,9 @@ namespace SyvoNo.Triglav
             setInteractionBlocker(true);
             setEnableDownloadInteractable(false);
             string email = download_email.text;
-            if(!CommonHelper.isValidEmail(email)) return;
+            if(!CommonHelper.isValidEmail(email)) { showInputError(false); return; }
             string pass = download_pass.text;
-            if (pass.Length >= 250) return;
+            if (pass.Length >= 250) { showInputError(false); return; }
             StartCoroutine(downloadLoop(email, pass));
         }
 
@@ -329,6 +329,17 @@ namespace SyvoNo.Triglav
                     setEnableDownloadInteractable(false);
                     break;
             }
+            setInteractionBlocker(false);
+        }
+
+        /// <summary>
+        /// 入力が書式エラーの場合：メッセージを表示して、ブロックを解除し、入力し直せるようにします。
+        /// </summary>
+        void showInputError(bool isUpload)
+        {
+            openMessageDialog();
+            errorMessage4.SetActive(true);
+            if (isUpload) setEnableUploadInteractable(true); else setEnableDownloadInteractable(true);
             setInteractionBlocker(false);
         }
 
