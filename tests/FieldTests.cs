@@ -77,6 +77,11 @@ namespace SyvoNo.Triglav.Tests
 			StandIn.RunSeconds(2f);
 			Assert.InRange(Pos(player).x, 450f, 461f);
 			Assert.Empty(StageRoot.MarkerTray.Cast<Transform>());
+
+			// walking down-left shows the Left sprites (Right ones are up-right, as Mathfx.characterDirection has them)
+			Driver.TapStage(Pos(player) + new Vector2(-100f, -50f));
+			StandIn.RunSeconds(0.2f);
+			Assert.Equal(Dir.Left, player.GetComponent<CharacterAnimationController>().directionState);
 		}
 
 		[Fact]
@@ -288,6 +293,26 @@ namespace SyvoNo.Triglav.Tests
 				lo = Mathf.Min(lo, taken); hi = Mathf.Max(hi, taken);
 			}
 			return (lo, hi);
+		}
+
+		// A copied stat keeps its experience/kill bonuses, their counters and its lower limit; the crypto keys of
+		// stats are full longs (their high half is more than the sign of the low half).
+		[Fact]
+		public void Rule_StatCopyKeepsItsTotal_RandomLongsFillTheHighBits()
+		{
+			var s = Stats(exp: 50);
+			s.kill.write(10);
+			s.strength.addBasedOnExpAdd(4f, 25);    // + 4 x 50 / (4 x 25)
+			s.strength.addBasedOnKillAdd(2f, 5);    // + 2 (10 kills >= 2 x 5)
+			s.defense.addBaseReduce(100f);
+			s.defense.totalLowerLimit.write(3f);
+			Assert.Equal(5f, s.strength.mathTotal());
+			Assert.Equal(5f, new FloatParameterSet(s.strength).mathTotal());
+			Assert.Equal(3f, new FloatParameterSet(s.defense).mathTotal());
+
+			System.Func<long, bool> high = v => (v >> 32) != 0 && (v >> 32) != -1;
+			Assert.Contains(Enumerable.Range(0, 8).Select(_ => Mathfx.fullLongRandom()), v => high(v));
+			Assert.Contains(Enumerable.Range(0, 8).Select(_ => Mathfx.fullLongRandomSeed()), v => high(v));
 		}
 
 		[Theory]

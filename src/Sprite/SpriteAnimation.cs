@@ -412,7 +412,7 @@ namespace SyvoNo.Triglav
         {
             float remainTime = 0.0f;
 
-            if( this.nextIndex < this.spriteList.Length - 1 )
+            if( this.nextIndex < this.spriteList.Length )
             {
                 for( int i = this.nextIndex; i < this.spriteList.Length; i++ )
                 {
@@ -435,7 +435,7 @@ namespace SyvoNo.Triglav
 
             float remainTime = 0.0f;
 
-            if( this.nextIndex < this.spriteList.Length - 1 )
+            if( this.nextIndex < this.spriteList.Length )
             {
                 nextFrameIndex = this.nextIndex;
 

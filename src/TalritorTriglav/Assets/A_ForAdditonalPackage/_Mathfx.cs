@@ -22,11 +22,11 @@ namespace SyvoNo.Triglav{
 				if(angle >=0 && angle < 90){
 					result=(int)CharacterAnimationController.DirectionState.Up;
 				}else if(angle >=90 && angle < 180){
-					result=(int)CharacterAnimationController.DirectionState.Left;
+					result=(int)CharacterAnimationController.DirectionState.Right;
 				}else if(angle >=180 && angle < 270){
 					result=(int)CharacterAnimationController.DirectionState.Down;
 				}else if(angle >=270 && angle < 360){
-					result=(int)CharacterAnimationController.DirectionState.Right;
+					result=(int)CharacterAnimationController.DirectionState.Left;
 				}
 			}
 			return result;
@@ -88,12 +88,12 @@ namespace SyvoNo.Triglav{
 	    {
             byte[] array = new byte[8];
             Random(array);
-            long result=((long)(array [0] << 24)) | ((long)(array [1] << 16)) | ((long)(array [2] << 8)) | ((long)(array [3] << 0))
-                                    | ((long)(array [4] << 24)) | ((long)(array [5] << 16)) | ((long)(array [6] << 8)) | ((long)(array [7]));
+            long result=((long)array [0] << 56) | ((long)array [1] << 48) | ((long)array [2] << 40) | ((long)array [3] << 32)
+                                    | ((long)array [4] << 24) | ((long)array [5] << 16) | ((long)array [6] << 8) | ((long)(array [7]));
             return result;
 	    }
 		public static long fullLongRandomSeed(){
-			long result = ((long)(Random(1,int.MaxValue) << 16)) | ((long)(Random(1,int.MaxValue) << 0)) | ((long)(Random(1,int.MaxValue) << 16)) | ((long)Random(1,int.MaxValue));
+			long result = ((long)(Random(1,int.MaxValue) & 0xFFFF) << 48) | ((long)(Random(1,int.MaxValue) & 0xFFFF) << 32) | ((long)(Random(1,int.MaxValue) & 0xFFFF) << 16) | ((long)(Random(1,int.MaxValue) & 0xFFFF));
 			return result;
 		}
 
@@ -130,6 +130,7 @@ namespace SyvoNo.Triglav{
             SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider ();
             UTF8Encoding enc = new UTF8Encoding ();
             byte[] padd = sha1.ComputeHash (enc.GetBytes (text_));
+            sha1.Dispose ();
             string res= string.Empty;
             foreach (byte b in padd)
             {

@@ -160,12 +160,25 @@ namespace SyvoNo.Triglav
 
 			duplicateDictionaryParams (source_.reduction, reduction);
 
+			duplicateDictionaryParams (source_.addToBasedOnExp, addToBasedOnExp);
+
+			duplicateDictionaryParams (source_.addToBasedOnKill, addToBasedOnKill);
+
+			expInst = source_.expInst;
+			killInst = source_.killInst;
+			totalLowerLimit.write (source_.totalLowerLimit.read ());
+
 			initialized= true;
 		}
 
 		protected void duplicateDictionaryParams(Dictionary<int,EncedFloat>source_,Dictionary<int,EncedFloat> destination_){
 			foreach(EncedFloat param in source_.Values){
 				destination_.Add(hashNext(),new EncedFloat(param.read()));
+			}
+		}
+		protected void duplicateDictionaryParams(Dictionary<int,BasedOnFloatParamSet>source_,Dictionary<int,BasedOnFloatParamSet> destination_){
+			foreach(BasedOnFloatParamSet param in source_.Values){
+				destination_.Add(hashNext(),new BasedOnFloatParamSet(param.value.read(),param.max.read()));
 			}
 		}
 
@@ -533,10 +546,11 @@ namespace SyvoNo.Triglav
 			float addTotal=mathAddsTotal(addToTotal);
 			float reduceBase=mathReduceTotal(reduceToBase);
 			float reduceTotal=mathReduceTotal(reduceToTotal);
+			float reduceRandom=mathReduceTotal(reduceRandomToBase);
 			float maxBoostTotal=Mathf.Max(1f,mathBoostTotal(maxBoost));
 			float basedOnExp=mathBasedOnXXXTotal(addToBasedOnExp,expInst);
 			float basedOnKill=mathBasedOnXXXTotal(addToBasedOnKill,killInst);
-			float total= ((paramBase.read() + reduceBase + addBase + basedOnExp + basedOnKill) * maxBoostTotal ) + reduceTotal + addTotal;
+			float total= ((paramBase.read() + reduceBase + addBase + reduceRandom + basedOnExp + basedOnKill) * maxBoostTotal ) + reduceTotal + addTotal;
 			total = lowerCheck(mathReductions(total,reduction));
 			return total;
 		}
@@ -549,11 +563,10 @@ namespace SyvoNo.Triglav
 			float reduceBase=mathReduceTotal(reduceToBase);
 			float reduceTotal=mathReduceTotal(reduceToTotal);
 			float addRandom=mathAddsTotal(addRandomToBase);
-			float reduceRandom=mathReduceTotal(reduceRandomToBase);
 			float maxBoostTotal=Mathf.Max(1f,mathBoostTotal(maxBoost));
 			float basedOnExp=mathBasedOnXXXTotal(addToBasedOnExp,expInst);
 			float basedOnKill=mathBasedOnXXXTotal(addToBasedOnKill,killInst);
-			float total= ((paramBase.read() + reduceBase + addBase+ addRandom + reduceRandom+ basedOnExp + basedOnKill) * maxBoostTotal) + reduceTotal + addTotal;
+			float total= ((paramBase.read() + reduceBase + addBase+ addRandom + basedOnExp + basedOnKill) * maxBoostTotal) + reduceTotal + addTotal;
 			total = lowerCheck(mathReductions(total,reduction));
 			return total;
 
