@@ -23,7 +23,7 @@ namespace SyvoNo.Triglav
         }
 
         /// <summary>
-        /// クォータービューの4方向 (Mathfx.VectorToDir4 と同じ並び)
+        /// クォータービューの4方向 (Up = 左上, Left = 左下, Down = 右下, Right = 右上。Mathfx.characterDirection / VectorToDir4 と同じ)
         /// </summary>
         public enum DirectionState
         {
