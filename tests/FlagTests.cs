@@ -97,6 +97,8 @@ namespace SyvoNo.Triglav.Tests
 		static GameObject Prefab(string name) { var go = Template(name); go.AddComponent<SpriteRenderer>(); return go; }
 		static List<RndSet> Weighted(params (GameObject prefab, int weight)[] p) { return p.Select(x => new RndSet { prefab = x.prefab, weight = x.weight }).ToList(); }
 		static bool Flag(int i) { return FlagController.CheckFlag(i); }
+		static int staticNotified;
+		static void CountStatic() { staticNotified++; }
 
 		// ---- jobs
 
@@ -431,7 +433,10 @@ namespace SyvoNo.Triglav.Tests
 		public void Rule_SetAndInvert_TouchOnlyUsedBits_AndNotifyOnChange()
 		{
 			int notified = 0;
+			staticNotified = 0;
 			FlagController.flagCheckerList.addCallback(1, () => notified++);
+			// a callback may register another while notified, here a static method (no target)
+			FlagController.flagCheckerList.addCallback(2, () => FlagController.flagCheckerList.addCallback(3, CountStatic));
 			FlagController.flags[17] = FlagController.flags[19] = true;
 			FlagController.SetFlags(FlagController.flags, P(1, 0b0101, 0b0011));
 			Assert.Equal(new[] { true, true, false, true }, Enumerable.Range(16, 4).Select(Flag));
@@ -441,6 +446,7 @@ namespace SyvoNo.Triglav.Tests
 			FlagController.InvertFlags(FlagController.flags, P(1, 0b1100, 0b1111));
 			Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(16, 4).Select(Flag));
 			Assert.Equal(2, notified);
+			Assert.Equal(1, staticNotified);
 			Assert.Equal(3, FlagController.flags.Cast<bool>().Count(f => f));
 		}
 

@@ -182,6 +182,7 @@ namespace SyvoNo.Triglav.Tests
 			var list = new List<StorageDataSet>();
 			Gatekeeper.loadStorageItems(list);
 			Assert.Equal(new[] { "sword01_100", "x01_150" }, list.Select(s => s.itemID).OrderBy(s => s));
+			Assert.Equal(new[] { "x01_150", "sword01_100" }, System.Text.Json.JsonSerializer.Deserialize<string[]>(Decrypted(storageKey)));   // strict JSON
 		}
 
 		[Fact]
@@ -292,6 +293,7 @@ namespace SyvoNo.Triglav.Tests
 			Restart();
 			LoadTitle(new[] { Patch("p1", "1.0.0", 3) });
 			Assert.True(Flag(old.id, 3));
+			Assert.Equal(new[] { "p1" }, System.Text.Json.JsonSerializer.Deserialize<string[]>(Decrypted("SyvoNo_Triglav_Patched")));   // strict JSON
 
 			var data = Gatekeeper.loadCharacterData(old.id);   // the player's game clears the patched flag
 			data.flagData = new string[8];

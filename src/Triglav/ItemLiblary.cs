@@ -367,7 +367,7 @@ namespace SyvoNo.Triglav
             }
 
             int  counter = 0;
-            for (int i = 0; i < randoms.Count; ++i)
+            for (int i = 0, tries = randoms.Count; i < tries; ++i)
             {
 
                 int randomIndex = Random.Range(0, randoms.Count);

@@ -68,6 +68,7 @@ namespace SyvoNo.Triglav
                     builder.Append(',');
                 }
             }
+            if (builder.Length > 1) builder.Length--;
             builder.Append(']');
 
             return builder.ToString();

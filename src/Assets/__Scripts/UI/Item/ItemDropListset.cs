@@ -12,17 +12,18 @@ namespace SyvoNo.Triglav {
         }
         System.WeakReference listWR;
         private string[] getList() {
+            string[] list = listWR == null ? null : listWR.Target as string[];
             if (listWR == null) {
-                listWR = new System.WeakReference(textToList());
+                listWR = new System.WeakReference(list = textToList());
             } else {
-                if (listWR.Target == null)
-                    listWR.Target = textToList();
+                if (list == null)
+                    listWR.Target = list = textToList();
             }
-            return listWR.Target as string[];
+            return list;
         }
 
         private string[] textToList() {
-            return listText.text.Trim().Split(new string[]{ "\r\n" }, System.StringSplitOptions.None);
+            return listText.text.Trim().Split(new string[]{ "\r\n", "\n" }, System.StringSplitOptions.None);
         }
 
         public string itemRoll() {

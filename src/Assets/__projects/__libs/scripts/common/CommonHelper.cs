@@ -229,11 +229,10 @@ public class CommonHelper : UnityEngine.Object {
 			ret = new StringBuilder(250);	//文字足りないときは自男で伸ばす言われてるのでほどほどにでかく。
 			_stringBuilderTemp = new System.WeakReference(ret);
 		}else{
-			if(_stringBuilderTemp.Target == null){
+			if((ret = _stringBuilderTemp.Target as StringBuilder) == null){
 				ret = new StringBuilder(250);
 				_stringBuilderTemp.Target = ret;
 			}else{
-				ret = _stringBuilderTemp.Target as StringBuilder;
 				if(ret.Length > 0)
 					ret.Length = 0;
 			}
@@ -259,11 +258,10 @@ public class CommonHelper : UnityEngine.Object {
 			ret = new List<int>();
 			_intsTemp = new System.WeakReference(ret);
 		}else{
-			if(_intsTemp.Target == null){
+			if((ret = _intsTemp.Target as List<int>) == null){
 				ret = new List<int>();
 				_intsTemp.Target = ret;
 			}else{
-				ret = _intsTemp.Target as List<int>;
 				if(ret.Count > 0)
 					ret.Clear();
 			}
@@ -356,10 +354,11 @@ public class CommonHelper : UnityEngine.Object {
 			for(int i = 0; i < list.Length; i++){
 				if(string.IsNullOrEmpty(list[i])){continue;}
 				sb.Append('\"');
-				sb.Append(list[i]);
+				sb.Append(list[i].Replace("\\", "\\\\").Replace("\"", "\\\""));
 				sb.Append('\"');
 				sb.Append(',');
 			}
+			if(sb.Length > 1){sb.Length--;}
 			sb.Append(']');
 			ret = sb.ToString();
 		}else{
@@ -409,7 +408,7 @@ public class CommonHelper : UnityEngine.Object {
 	{
 		for (int i = 0; i < deck.Length; i++) {
 			GameObject temp = deck[i];
-			int r = Random.Range(0, deck.Length);
+			int r = Random.Range(i, deck.Length);
 			deck[i] = deck[r];
 			deck[r] = temp;
 		}
@@ -420,7 +419,7 @@ public class CommonHelper : UnityEngine.Object {
 	{
 		for (int i = 0; i < deck.Length; i++) {
 			Transform temp = deck[i];
-			int r = Random.Range(0, deck.Length);
+			int r = Random.Range(i, deck.Length);
 			deck[i] = deck[r];
 			deck[r] = temp;
 		}
@@ -658,10 +657,10 @@ public class CommonHelper : UnityEngine.Object {
 		if(string.IsNullOrEmpty(versionA) == false && string.IsNullOrEmpty(versionB) == false){
 			string[] as_ = versionA.Split('.');
 			string[] bs_ = versionB.Split('.');
-			if(as_.Length > 0 && as_.Length == bs_.Length){
-				for(int i = 0; i < as_.Length; i++){
-					int a = int.Parse(as_[i]);
-					int b = int.Parse(bs_[i]);
+			if(as_.Length > 0){
+				for(int i = 0; i < Mathf.Max(as_.Length, bs_.Length); i++){
+					int a = i < as_.Length ? int.Parse(as_[i]) : 0;
+					int b = i < bs_.Length ? int.Parse(bs_[i]) : 0;
 					if(a != b){
 						return a - b;
 					}

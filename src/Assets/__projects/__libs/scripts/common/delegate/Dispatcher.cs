@@ -110,11 +110,11 @@ public class Dispatcher
 		}
 	}
 	
-	public void removeCallbackWithSenddata(int id){
+	public void removeCallbackWithSenddata(long id){
 		addRemoveCallbackWithSenddataRequest(id);
 	}
 	
-	protected void addRemoveCallbackWithSenddataRequest(int id){
+	protected void addRemoveCallbackWithSenddataRequest(long id){
 		if(removeCallbacksWithSenddataRequests == null){
 			removeCallbacksWithSenddataRequests = new List<long>();
 		}
@@ -123,7 +123,7 @@ public class Dispatcher
 	
 	protected void removeCallbackWithSenddataByRequests(){
 		if(callbacksWithSenddata != null && removeCallbacksWithSenddataRequests != null && removeCallbacksWithSenddataRequests.Count > 0){
-			foreach(int id in removeCallbacksWithSenddataRequests){
+			foreach(long id in removeCallbacksWithSenddataRequests){
 				callbacksWithSenddata.Remove(id);
 			}
 			removeCallbacksWithSenddataRequests.Clear();
@@ -166,7 +166,7 @@ public class Dispatcher
 	}
 	
 	public void removeListenerImmediate(Component listener_){
-		if(listeners.Contains(listener_)){
+		if(listeners != null && listeners.Contains(listener_)){
 			listeners.Remove(listener_);
 		}
 	}
@@ -182,8 +182,9 @@ public class Dispatcher
 	//---
 	protected void doCallback(){
 		if(callbacks != null && callbacks.Count > 0){
-			foreach(long id in callbacks.Keys){
-				if(callbacks[id].Target.Equals(null) == false){			
+			foreach(long id in new List<long>(callbacks.Keys)){
+				if(callbacks.ContainsKey(id) == false){continue;}
+				if(callbacks[id].Target == null || callbacks[id].Target.Equals(null) == false){			
 					callbacks[id]();
 				}else{
 					tmpRemoveIDs.Add(id);
@@ -203,8 +204,9 @@ public class Dispatcher
 
 	protected void doCallbackWithSenddata(object sendData_){
 		if(callbacksWithSenddata != null && callbacksWithSenddata.Count > 0){
-			foreach(int id in callbacksWithSenddata.Keys){
-				if(callbacksWithSenddata[id].Target.Equals(null) == false){			
+			foreach(long id in new List<long>(callbacksWithSenddata.Keys)){
+				if(callbacksWithSenddata.ContainsKey(id) == false){continue;}
+				if(callbacksWithSenddata[id].Target == null || callbacksWithSenddata[id].Target.Equals(null) == false){			
 					callbacksWithSenddata[id](sendData_);
 				}else{
 					tmpRemoveIDs.Add(id);
