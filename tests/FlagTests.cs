@@ -186,6 +186,12 @@ namespace SyvoNo.Triglav.Tests
 			Assert.DoesNotContain("waited", log);
 			StandIn.RunSeconds(0.4f);
 			Assert.Single(log, "waited");
+			wait.doDelayAction(FA.enter);   // switched off while waiting: it waits again once back on
+			wait.gameObject.SetActive(false);
+			wait.gameObject.SetActive(true);
+			wait.doDelayAction(FA.enter);
+			StandIn.RunSeconds(1.2f);
+			Assert.Equal(2, log.Count(x => x == "waited"));
 
 			log.Clear();
 			Visit(zone);
@@ -251,6 +257,28 @@ namespace SyvoNo.Triglav.Tests
 			Assert.False(anim.isPause);
 			Assert.True(source.isPlaying);
 			Assert.NotEqual(camRest, cam.localPosition);
+
+			// the same actions in a prefab, their targets inside it: the copy's actions change the copy's parts
+			var kit = Template("Kit");
+			var part = Child(kit, "Part");
+			Behaviour partB = part.AddComponent<CountingFlagAction>();
+			Collider2D partC = part.AddComponent<BoxCollider2D>();
+			Renderer partR = part.AddComponent<SpriteRenderer>();
+			partR.sharedMaterials = new[] { new Material(Shader.Find("Sprites/Default")) { name = "Old" } };
+			kit.AddComponent<FlagAction_SetEnable>().targets = new[] { new FlagAction_SetEnable.FlagAction_SetEnable_DataSet { target = (MonoBehaviour)partB } };
+			kit.AddComponent<FlagAction_SetEnableCollider>().targets = new[] { new FlagAction_SetEnableCollider.FlagAction_SetEnableCollider_DataSet { target = partC } };
+			kit.AddComponent<FlagAction_SetTransform>().targets = new[] { new FlagAction_SetTransform.FlagAction_SetTransform_DataSet { target = part.transform, setPosition = true, position = new Vector3(5f, 6f, 0f) } };
+			kit.AddComponent<FlagAction_ChangeMaterial>().targets = new[] { new FlagAction_ChangeMaterial.FlagAction_ChangeMaterial_DataSet
+				{ targetFindRoot = kit.transform, targetPath = "Part", materials = new[] { new Material(Shader.Find("Sprites/Default")) { name = "New" } } } };
+			var copy = UnityEngine.Object.Instantiate(kit);
+			copy.GetComponent<FlagAction_SetEnable>().doSetEnableAction(FA.enter);
+			copy.GetComponent<FlagAction_SetEnableCollider>().doSetEnableColliderAction(FA.enter);
+			copy.GetComponent<FlagAction_SetTransform>().doSetTransformAction(FA.enter);
+			copy.GetComponent<FlagAction_ChangeMaterial>().doAction(FA.enter);
+			var copyPart = copy.transform.Find("Part");
+			Assert.False(copyPart.GetComponent<CountingFlagAction>().enabled || copyPart.GetComponent<BoxCollider2D>().enabled);
+			Assert.Equal(new Vector3(5f, 6f, 0f), copyPart.localPosition);
+			Assert.Equal("New", copyPart.GetComponent<Renderer>().materials[0].name);
 		}
 
 		[Fact]
@@ -365,6 +393,19 @@ namespace SyvoNo.Triglav.Tests
 			Assert.True(once.isPlaying);
 			StandIn.RunSeconds(1.1f);
 			Assert.True(once == null && Universe.currentBGM == null);
+
+			// a BGM zone: its music inside in place of the outside music, which starts again on leaving
+			Func<string, FlagAction_PlayBGM> music = n => On<FlagAction_PlayBGM>(x => x.audioClipData = new[] { new BGMController.BGMController_DataSet { audioClip = BlankClip(n, 3f), loop = true } });
+			FlagAction_PlayBGM outside = music("field"), inside = music("cave");
+			var bgmZone = On<TriggerToBGMAction>(z => { Zone(z); z.targetTags = PlayerTag; Ev(z, "m_enterActions").AddListener(inside.doPlayBGMAction); Ev(z, "m_exitActions").AddListener(outside.doPlayBGMAction); }, 350f, -150f);
+			outside.doPlayBGMAction(FA.enter);
+			StandIn.Run(5);
+			Visit(bgmZone);
+			StandIn.Run(5);
+			Assert.Same(inside.audioClipData[0], Universe.currentBGM);
+			Away();
+			StandIn.Run(5);
+			Assert.Same(outside.audioClipData[0], Universe.currentBGM);
 		}
 
 		[Fact]
@@ -528,6 +569,10 @@ namespace SyvoNo.Triglav.Tests
 			// fewer shuffle prefabs than positions: used in order, the rest weighted (weight 0 never)
 			make(r => r.prefabs = new List<ShufSet> { new ShufSet { prefab = Prefab("A") }, new ShufSet { prefab = Prefab("B") } }).doInstantiateRandomAction(FA.enter);
 			Assert.Equal(new[] { "A", "B", "Def" }, spawned());
+			clear();
+			var few = make(r => { r.prefabs = new List<ShufSet> { new ShufSet { prefab = Prefab("A") } }; r.defaultPrefabs = new List<RndSet>(); });
+			few.doInstantiateRandomAction(FA.enter);   // and no default list: the shuffle prefabs only
+			Assert.True(few.isComplete && spawned().SequenceEqual(new[] { "A" }));
 			clear();
 
 			// more: shuffled, three distinct of the four

@@ -4,6 +4,7 @@ namespace SyvoNo.Triglav
 {
 	public class FlagAction_ChangeMaterial : MonoBehaviour, FlagController.IFlagAction
 	{
+		[System.Serializable]
 		public struct FlagAction_ChangeMaterial_DataSet
 		{
 			public Renderer target;
@@ -27,7 +28,8 @@ namespace SyvoNo.Triglav
 					if( find != null )
 					{
 						var targeRenderer = find.GetComponent<Renderer>();
-						setMaterials( targeRenderer, val );
+						if( targeRenderer != null )
+							setMaterials( targeRenderer, val );
 					}
 					else
 						Debug.LogWarning( "FlagAction_ChangeMaterial not found the target path : " + val.targetPath );

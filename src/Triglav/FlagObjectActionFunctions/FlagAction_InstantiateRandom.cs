@@ -116,6 +116,7 @@ namespace SyvoNo.Triglav
 						positions[ posIdx ].transform, null, this.transform, positions[ posIdx ].worldPositionStays 
 					);
 				}
+				else if( defaultPrefabs == null || defaultPrefabs.Count == 0 ) break;	// デフォルトプレハブも無ければ終了
 				else
 				{
 					// ウエイト付きランダムで生成

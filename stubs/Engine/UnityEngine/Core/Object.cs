@@ -162,7 +162,7 @@ namespace UnityEngine
 	}
 
 	// Copies field values the way Unity's serializer carries them into a clone: references to objects inside the
-	// copied hierarchy point at the copy, lists/arrays/serializable classes are copied, other runtime-only objects
+	// copied hierarchy point at the copy, lists/arrays/serializable classes and structs are copied, other runtime-only objects
 	// (System types that are not collections, [NonSerialized] fields) keep the clone's own initial value.
 	internal static class Copier
 	{
@@ -200,6 +200,7 @@ namespace UnityEngine
 			if (v is YieldInstruction) return Skip;   // a running coroutine or operation is not carried over
 			if (t.IsValueType)
 			{
+				if (Unserialized(t)) return Skip;
 				if (IsPlain(t) || (t.Namespace ?? "").StartsWith("System")) return v;
 				var box = RuntimeHelpers.GetUninitializedObject(t);
 				CopyAll(v, box, map);
@@ -210,6 +211,7 @@ namespace UnityEngine
 			if (v is Array a)
 			{
 				if (a.Rank != 1) return v;
+				if (Unserialized(t.GetElementType())) return Skip;
 				var na = Array.CreateInstance(t.GetElementType(), a.Length);
 				map[v] = na;
 				for (int i = 0; i < a.Length; i++) { var e = CopyValue(a.GetValue(i), map); na.SetValue(ReferenceEquals(e, Skip) ? a.GetValue(i) : e, i); }
@@ -243,6 +245,12 @@ namespace UnityEngine
 				return no;
 			}
 			return Skip;
+		}
+
+		// Unity carries a game struct (or an array of them) only when it is [Serializable].
+		static bool Unserialized(Type t)
+		{
+			return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != engine && !t.IsSerializable && !(t.Namespace ?? "").StartsWith("System");
 		}
 
 		// A struct of numbers only (Vector3, Color, ...) is copied as it is.

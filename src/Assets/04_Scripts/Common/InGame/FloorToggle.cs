@@ -78,7 +78,7 @@ namespace SyvoNo.Triglav
 			else
 			{
 				setColliderEnable(target, false);
-				target.transform.DOScale(Vector3.zero, _openDuration).SetEase(_closeEase).OnComplete(() => onCloseComplete(target));
+				target.transform.DOScale(Vector3.zero, _closeDuration).SetEase(_closeEase).OnComplete(() => onCloseComplete(target));
 			}
 		}
 

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace SyvoNo.Triglav {
   public class FlagAction_SetEnable : MonoBehaviour {
+    [System.Serializable]
     public struct FlagAction_SetEnable_DataSet {
       public MonoBehaviour target;
       public bool enable;

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace SyvoNo.Triglav {
   public class FlagAction_SetEnableCollider : MonoBehaviour {
+    [System.Serializable]
     public struct FlagAction_SetEnableCollider_DataSet {
       public Collider2D target;
       public bool enable;

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace SyvoNo.Triglav {
   public class FlagAction_SetTransform : MonoBehaviour {
+    [System.Serializable]
     public struct FlagAction_SetTransform_DataSet {
       public Transform target;
       public bool setPosition;

@@ -18,6 +18,11 @@ namespace SyvoNo.Triglav {
       isQueued = false;
     }
 
+    protected new void OnDisable () {
+      isQueued = false;
+      base.OnDisable ();
+    }
+
     protected void actionProc () {
       if (!isQueued) {
         StartCoroutine (waitToAction ());

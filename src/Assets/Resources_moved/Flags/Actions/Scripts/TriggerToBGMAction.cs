@@ -39,7 +39,7 @@ namespace SyvoNo.Triglav {
     protected void OnTriggerExit2D (Collider2D col) {
       if (isMatching) {
         if (FlagController.CompareTags (col, targetTags)) {
-          m_exitActions.Invoke (FlagControllerActionType.exit);
+          m_exitActions.Invoke (FlagControllerActionType.enter);
           m_enterActions.Invoke (FlagControllerActionType.exit);
         }
       }
