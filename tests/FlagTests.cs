@@ -408,6 +408,12 @@ namespace SyvoNo.Triglav.Tests
 			Away();
 			StandIn.Run(5);
 			Assert.Same(outside.audioClipData[0], Universe.currentBGM);
+			outside.doPlayBGMAction(FA.exit);   // switched off while its exit waits: the next exit still stops it
+			outside.gameObject.SetActive(false);
+			outside.gameObject.SetActive(true);
+			outside.doPlayBGMAction(FA.exit);
+			StandIn.Run(5);
+			Assert.Null(Universe.currentBGM);
 		}
 
 		[Fact]

@@ -17,6 +17,9 @@ namespace SyvoNo.Triglav
 
 		protected int selectedIndex = -1;
 
+		// 待機中に無効化されるとコルーチンが止まるので、待ち状態を戻す
+		protected void OnDisable() { enterQueued = exitQueued = cancelEnterQueue = cancelExitQueue = false; }
+
 		protected void actionProc() {
 			if( audioClipData != null && audioClipData.Length > 0 )
 			{
