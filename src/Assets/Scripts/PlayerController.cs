@@ -1500,7 +1500,7 @@ namespace SyvoNo.Triglav
                 willAutoHealing = true;
                 willAutoHealingStartTime = Time.time + autoHealStartDelayTime;
             }
-            if(!isHealing && healButton.isOn)
+            if(!isHealing && healButton != null && healButton.isOn)
             {
                 stopHealing();
             }
@@ -1564,7 +1564,10 @@ namespace SyvoNo.Triglav
         /// </summary>
         private void stopWillSpecialAttack()
         {
-            specialButton.isOn = false;
+            if (specialButton != null)
+            {
+                specialButton.isOn = false;
+            }
             isWillSpecial = false;
         }
         /// <summary>
