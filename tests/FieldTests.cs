@@ -257,6 +257,21 @@ namespace SyvoNo.Triglav.Tests
 			Driver.RunUntil(() => missile == null, "the missile's hit", 2f);
 			Assert.Equal(61f, Vitality, 2);
 
+			// enabled with its direction set, straight or in an arc that lands 100 on: it flies, rises and hits
+			foreach (int arc in new[] { 0, 20 })
+			{
+				var preset = TriglavScenes.MakeMissilePrefab("Preset", 5f).GetComponent<MissileController>();
+				preset.direction = Vector2.left;
+				preset.isBom = arc > 0;
+				preset.bomHighMax = arc;
+				preset.distanceMax = 100f;
+				var shot = Object.Instantiate(preset, Pos(player) + new Vector2(100f, 0f), Quaternion.identity, Stage.transform);
+				float high = 0f;
+				Driver.RunUntil(() => { if (shot != null) high = Mathf.Max(high, shot.spritePrefabOffset.y); return shot == null; }, "the shot's end", 2f);
+				Assert.Equal(arc > 0 ? 51f : 56f, Vitality, 2);
+				Assert.InRange(high, arc * 0.8f, arc);
+			}
+
 			var cam = CameraVibrationController.instance.transform;
 			var rest = cam.localPosition;
 			CameraVibrationController.instance.doImpact(8f, 20, 0.3f);

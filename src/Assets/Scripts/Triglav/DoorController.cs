@@ -457,9 +457,12 @@ namespace SyvoNo.Triglav {
 			} else {
 				if (direction.sqrMagnitude <= 0) {
 					direction = targetDir ();
-					// 弓なり計算
-					initBom (target.transform.position);
 				}
+				if (homingLimitTime <= 0) {
+					setDirectionMove (direction, speed * CommonStats.dTriglavSpeed);
+				}
+				// 弓なり計算
+				initBom (target != null ? (Vector2)target.position : (Vector2)transform.position + direction.normalized * distanceMax);
 			}
 		}
 		// 弓なり初期化
