@@ -411,10 +411,12 @@ namespace SyvoNo.Triglav.Tests
 
 			BackKey();
 			Assert.True(exit.isOpen);
+			var universe = Universe.instance;   // made on a first call (no scene holds one): it outlives scene loads
 			Assert.True(Driver.Tap(exit.okButton));
 			Assert.Equal(1f, Time.timeScale);
 			Driver.WaitForScene(TriglavScenes.Load, 3f);
 			Assert.False(Driver.IsSceneLoaded(TriglavScenes.System));
+			Assert.True(universe != null);
 		}
 
 		// While the wait cover is open the back key does nothing; closed, it works again.

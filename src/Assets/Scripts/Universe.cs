@@ -72,11 +72,11 @@ namespace SyvoNo.Triglav
 
                     // なければ作成
                     arg = Resources.Load<GameObject>( "Universe" );
+                    arg = Instantiate ( arg );
                     if ( Application.isPlaying )
                     {
                         DontDestroyOnLoad ( arg );
                     }
-                    arg = Instantiate ( arg );
                     arg.name = "Universe";
                     _instance = arg.GetComponent<Universe>();
                 }
