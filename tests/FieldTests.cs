@@ -286,6 +286,33 @@ namespace SyvoNo.Triglav.Tests
 			bool moved = false;
 			for (int i = 0; i < 10; i++) { StandIn.Step(); moved |= cam.localPosition != rest; }
 			Assert.True(moved);
+
+			// one that starts before the camera's shaker shakes it once the shaker is there
+			Object.Destroy(CameraVibrationController.instance);
+			Object.Destroy(quake.gameObject);
+			StandIn.Step();
+			var late = TriglavScenes.Child(Stage, "LateQuake", Pos(player)).AddComponent<VibrationForce>();
+			late.radius = float.PositiveInfinity;
+			StandIn.Step();
+			cam.gameObject.AddComponent<CameraVibrationController>();
+			StandIn.RunSeconds(0.3f);
+			moved = false;
+			for (int i = 0; i < 10; i++) { StandIn.Step(); moved |= cam.localPosition != rest; }
+			Assert.True(moved);
+
+			// a move-checked one shakes it while it moves, not once it has stopped elsewhere
+			Object.Destroy(late.gameObject);
+			var rollGo = TriglavScenes.Child(Stage, "Rolling", Pos(player));
+			rollGo.SetActive(false);
+			var rolling = rollGo.AddComponent<VibrationForce>();
+			rolling.radius = float.PositiveInfinity;
+			rolling.isCheckMove = true;
+			rollGo.SetActive(true);
+			moved = false;
+			for (int i = 0; i < 20; i++) { rolling.transform.position += Vector3.right; StandIn.Step(); moved |= cam.localPosition != rest; }
+			Assert.True(moved);
+			StandIn.RunSeconds(0.5f);
+			for (int i = 0; i < 20; i++) { StandIn.Step(); Assert.Equal(rest, cam.localPosition); }
 		}
 
 		// ---- the rules the jobs rest on

@@ -13,6 +13,7 @@ namespace SyvoNo.Triglav
 
     protected void startAddVibrationForceList()
     {
+      isAddLoop = true;
       StartCoroutine(doAddVibrationForceList());
     }
 
@@ -29,6 +30,7 @@ namespace SyvoNo.Triglav
 
       CameraVibrationController.instance.addVibratior(this);
       isAdded = true;
+      isAddLoop = false;
     }
 
     protected void removeVibrationForceList()
@@ -104,6 +106,7 @@ namespace SyvoNo.Triglav
           }
         }
       }
+      oldPosition = transform.position;
     }
   }
 }
