@@ -554,12 +554,14 @@ namespace SyvoNo.Triglav.Tests
 
 		// The enemy comes from 120 below; its melee reaches 20. Where it is `after` s past the player's first hurt,
 		// and that hurt, tell its option apart: a mine (7, no defense) laid on the player from afar, a leap's impact on landing,
-		// a dash through the player that bounces off the top wall (460) and ends 800 on, running away after a hit.
+		// a dash through the player that bounces off the top wall (460) and ends 800 on (also when its hit would make it run
+		// away), running away after a hit.
 		[Theory]
 		[InlineData("mine", 0f, 60f, 100f)]
 		[InlineData("leap", 0f, 30f, 80f)]
 		[InlineData("dash", 3f, 150f, 300f)]
 		[InlineData("runaway", 1.5f, 180f, 260f)]
+		[InlineData("dash+runaway", 3f, 150f, 300f)]
 		public void Job6_EnemyOption_HurtsThePlayerAsWritten(string option, float after, float minDist, float maxDist)
 		{
 			StartField();
@@ -573,8 +575,8 @@ namespace SyvoNo.Triglav.Tests
 						x.mineSetPosition = EnemyController.MineSetPosition.Target; break;
 					case "leap": x.isUseLeapAttack = true; x.leapAttackCooldownTime = 5f; x.leapAttackDistance = new MinMaxFloat(60f, 140f);
 						x.leapAttackSeppd = 10f; x.leapAttackHighMax = 40f; x.leapAttackEndPointOffsetDistance = 20f; x.leapAttackImpactRadius = 80f; break;
-					case "dash": x.isDashAttack = true; x.dashAttackMoveSpeed = 10f; x.dashAttackDistance = 800f; x.dashAttackRestTime = 2f;
-						x.dashAttackTickTime = 0.5f; x.dashAttackRange = 30f; x.stats.attackDistance_init = 120f; break;
+					case "dash": case "dash+runaway": x.isDashAttack = true; x.dashAttackMoveSpeed = 10f; x.dashAttackDistance = 800f; x.dashAttackRestTime = 2f;
+						x.dashAttackTickTime = 0.5f; x.dashAttackRange = 30f; x.stats.attackDistance_init = 120f; x.isRunawayOnHit = option != "dash"; break;
 					case "runaway": x.isWallThrough = true; x.isRunawayOnHit = true; x.runawayDistance = 200f; x.stats.attackDistance_init = 60f; break;
 				}
 			});

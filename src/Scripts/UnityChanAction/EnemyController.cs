@@ -839,7 +839,7 @@ namespace SyvoNo.Triglav
 			float sin = Mathf.Sin(Mathf.Clamp01(progress) * Mathf.PI);
 			float high = leapAttackHigh * sin;
 			specialAttackSpriteOffset = new Vector3(0f,high,high > 0f ? 1f : 0f);
-			dist = (leapAttackTargetPosition - pos).magnitude;
+			dist = (leapAttackTargetPosition - (Vector2)transform.position).magnitude;
 			if(dist < spawnSpaceRadius)
 			{
 				endLeapAttack();
@@ -996,7 +996,7 @@ namespace SyvoNo.Triglav
 		{
 			float step = 0f;
 			float distance = dashAttackMoveSpeed * CommonStats.dTriglavSpeed * Time.fixedDeltaTime;
-			for(int i = 0; step < distance && i < 5; i++)
+			for(int i = 0; distance > 0 && i < 5; i++)
 			{
 				Vector2 move = dashAttackDir * distance;
 				Vector2 mypos = (Vector2)transform.position;
@@ -1009,8 +1009,9 @@ namespace SyvoNo.Triglav
 					dashAttackDir = Vector2.Reflect(move,hit.normal);
 					dashAttackDir.Normalize();
 				}
-				step += (to - mypos).magnitude;
-				distance -= step;
+				float moved = (to - mypos).magnitude;
+				step += moved;
+				distance -= moved;
 				transform.position = to;
 			}
 			dashAttackMovedDistance += step;
@@ -1022,7 +1023,7 @@ namespace SyvoNo.Triglav
 
 		void dashAttackAttack()
 		{
-			if(Time.time > dashAttackNextTickTime && checkTargetDistance(new MinMaxFloat(0f,dashAttackRange)))
+			if(Time.time > dashAttackNextTickTime && _target != null && checkTargetDistance(new MinMaxFloat(0f,dashAttackRange)))
 			{
 				if(_target != null)
 				{
@@ -1113,6 +1114,8 @@ namespace SyvoNo.Triglav
 
 			resetHealing();
 
+			if(_target != null && _target.name == homeTargetName)
+				Destroy(_target);
 			_target = null;
 			AIPathFindingEnable(null);
 
