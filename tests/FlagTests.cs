@@ -352,11 +352,12 @@ namespace SyvoNo.Triglav.Tests
 			var source = data.source;
 			Assert.Same(data, Universe.currentBGM);
 			Assert.True(source.isPlaying && source.loop && source.priority == Universe.BGMPriority);
+			BGMController.Play(data);   // the same music again: it starts over, the old play fades
 			Away();
 			StandIn.Run(5);
 			Assert.True(AudioFader.fadeoutCheck(source.transform) && Universe.currentBGM == null);
 			StandIn.RunSeconds(0.6f);
-			Assert.True(source == null);
+			Assert.True(source == null && data.source == null);
 
 			var jingle = On<FlagAction_PlayBGM>(x => x.audioClipData = new[] { new BGMController.BGMController_DataSet { audioClip = BlankClip("jingle", 1f) } });
 			jingle.doPlayBGMAction(FA.enter);

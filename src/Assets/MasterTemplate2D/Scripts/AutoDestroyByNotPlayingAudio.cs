@@ -16,7 +16,7 @@ namespace SyvoNo.Triglav
         {
           Destroy(gameObject);
         }
-        else
+        else if (audioSource.isPlaying)
         {
           played = true;
         }

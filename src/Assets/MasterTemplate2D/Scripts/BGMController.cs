@@ -20,7 +20,7 @@ namespace SyvoNo.Triglav
     // 再生中のBGMをフェードアウトさせて切り替える
     public static void Play(BGMController_DataSet data)
     {
-      if (Universe.currentBGM != null && Universe.currentBGM != data)
+      if (Universe.currentBGM != null)
       {
         Stop(Universe.currentBGM, true);
       }
