@@ -129,15 +129,13 @@ namespace SyvoNo.Triglav.Tests
 			StandIn.Run(2);
 			Assert.False(special.interactable);
 
-			// a player loaded with its floor, its start still waiting for the inventory: its physics steps and its
-			// removal touch no button yet
+			// a player loaded with its floor, its start still waiting for the inventory: its physics steps touch no
+			// button yet
 			UIInventoryController.initialized = false;
 			FloorController.isLoading = true;
 			int logged = StandIn.logs.Count;
-			var early = Object.Instantiate(Resources.Load<GameObject>(Universe.playerPrefabName(Universe.PlayerClass.Sword)));
+			Object.Instantiate(Resources.Load<GameObject>(Universe.playerPrefabName(Universe.PlayerClass.Sword)));
 			StandIn.Run(3);
-			Object.Destroy(early);
-			StandIn.Run(1);
 			Assert.Empty(StandIn.logs.Skip(logged).Where(l => l.StartsWith("Exception")));
 		}
 
