@@ -133,6 +133,15 @@ namespace SyvoNo.Triglav.Tests
 			Assert.NotNull(player.transform.Find("~SpecialEfect"));
 			StandIn.Run(2);
 			Assert.False(special.interactable);
+
+			// a player loaded with its floor, its start still waiting for the inventory: its physics steps touch no
+			// button yet
+			UIInventoryController.initialized = false;
+			FloorController.isLoading = true;
+			int logged = StandIn.logs.Count;
+			Object.Instantiate(Resources.Load<GameObject>(Universe.playerPrefabName(Universe.PlayerClass.Sword)));
+			StandIn.Run(3);
+			Assert.Empty(StandIn.logs.Skip(logged).Where(l => l.StartsWith("Exception")));
 		}
 
 		[Theory]
@@ -251,6 +260,21 @@ namespace SyvoNo.Triglav.Tests
 			Driver.RunUntil(() => missile == null, "the missile's hit", 2f);
 			Assert.Equal(61f, Vitality, 2);
 
+			// enabled with its direction set, straight or in an arc that lands 100 on: it flies, rises and hits
+			foreach (int arc in new[] { 0, 20 })
+			{
+				var preset = TriglavScenes.MakeMissilePrefab("Preset", 5f).GetComponent<MissileController>();
+				preset.direction = Vector2.left;
+				preset.isBom = arc > 0;
+				preset.bomHighMax = arc;
+				preset.distanceMax = 100f;
+				var shot = Object.Instantiate(preset, Pos(player) + new Vector2(100f, 0f), Quaternion.identity, Stage.transform);
+				float high = 0f;
+				Driver.RunUntil(() => { if (shot != null) high = Mathf.Max(high, shot.spritePrefabOffset.y); return shot == null; }, "the shot's end", 2f);
+				Assert.Equal(arc > 0 ? 51f : 56f, Vitality, 2);
+				Assert.InRange(high, arc * 0.8f, arc);
+			}
+
 			var cam = CameraVibrationController.instance.transform;
 			var rest = cam.localPosition;
 			CameraVibrationController.instance.doImpact(8f, 20, 0.3f);
@@ -265,6 +289,33 @@ namespace SyvoNo.Triglav.Tests
 			bool moved = false;
 			for (int i = 0; i < 10; i++) { StandIn.Step(); moved |= cam.localPosition != rest; }
 			Assert.True(moved);
+
+			// one that starts before the camera's shaker shakes it once the shaker is there
+			Object.Destroy(CameraVibrationController.instance);
+			Object.Destroy(quake.gameObject);
+			StandIn.Step();
+			var late = TriglavScenes.Child(Stage, "LateQuake", Pos(player)).AddComponent<VibrationForce>();
+			late.radius = float.PositiveInfinity;
+			StandIn.Step();
+			cam.gameObject.AddComponent<CameraVibrationController>();
+			StandIn.RunSeconds(0.3f);
+			moved = false;
+			for (int i = 0; i < 10; i++) { StandIn.Step(); moved |= cam.localPosition != rest; }
+			Assert.True(moved);
+
+			// a move-checked one shakes it while it moves, not once it has stopped elsewhere
+			Object.Destroy(late.gameObject);
+			var rollGo = TriglavScenes.Child(Stage, "Rolling", Pos(player));
+			rollGo.SetActive(false);
+			var rolling = rollGo.AddComponent<VibrationForce>();
+			rolling.radius = float.PositiveInfinity;
+			rolling.isCheckMove = true;
+			rollGo.SetActive(true);
+			moved = false;
+			for (int i = 0; i < 20; i++) { rolling.transform.position += Vector3.right; StandIn.Step(); moved |= cam.localPosition != rest; }
+			Assert.True(moved);
+			StandIn.RunSeconds(0.5f);
+			for (int i = 0; i < 20; i++) { StandIn.Step(); Assert.Equal(rest, cam.localPosition); }
 		}
 
 		// ---- the rules the jobs rest on
@@ -526,12 +577,14 @@ namespace SyvoNo.Triglav.Tests
 
 		// The enemy comes from 120 below; its melee reaches 20. Where it is `after` s past the player's first hurt,
 		// and that hurt, tell its option apart: a mine (7, no defense) laid on the player from afar, a leap's impact on landing,
-		// a dash through the player that bounces off the top wall (460) and ends 800 on, running away after a hit.
+		// a dash through the player that bounces off the top wall (460) and ends 800 on (also when its hit would make it run
+		// away), running away after a hit.
 		[Theory]
 		[InlineData("mine", 0f, 60f, 100f)]
 		[InlineData("leap", 0f, 30f, 80f)]
 		[InlineData("dash", 3f, 150f, 300f)]
 		[InlineData("runaway", 1.5f, 180f, 260f)]
+		[InlineData("dash+runaway", 3f, 150f, 300f)]
 		public void Job6_EnemyOption_HurtsThePlayerAsWritten(string option, float after, float minDist, float maxDist)
 		{
 			StartField();
@@ -545,8 +598,8 @@ namespace SyvoNo.Triglav.Tests
 						x.mineSetPosition = EnemyController.MineSetPosition.Target; break;
 					case "leap": x.isUseLeapAttack = true; x.leapAttackCooldownTime = 5f; x.leapAttackDistance = new MinMaxFloat(60f, 140f);
 						x.leapAttackSeppd = 10f; x.leapAttackHighMax = 40f; x.leapAttackEndPointOffsetDistance = 20f; x.leapAttackImpactRadius = 80f; break;
-					case "dash": x.isDashAttack = true; x.dashAttackMoveSpeed = 10f; x.dashAttackDistance = 800f; x.dashAttackRestTime = 2f;
-						x.dashAttackTickTime = 0.5f; x.dashAttackRange = 30f; x.stats.attackDistance_init = 120f; break;
+					case "dash": case "dash+runaway": x.isDashAttack = true; x.dashAttackMoveSpeed = 10f; x.dashAttackDistance = 800f; x.dashAttackRestTime = 2f;
+						x.dashAttackTickTime = 0.5f; x.dashAttackRange = 30f; x.stats.attackDistance_init = 120f; x.isRunawayOnHit = option != "dash"; break;
 					case "runaway": x.isWallThrough = true; x.isRunawayOnHit = true; x.runawayDistance = 200f; x.stats.attackDistance_init = 60f; break;
 				}
 			});
