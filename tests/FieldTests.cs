@@ -141,7 +141,7 @@ namespace SyvoNo.Triglav.Tests
 			int logged = StandIn.logs.Count;
 			Object.Instantiate(Resources.Load<GameObject>(Universe.playerPrefabName(Universe.PlayerClass.Sword)));
 			StandIn.Run(3);
-			Assert.Empty(StandIn.logs.Skip(logged).Where(l => l.StartsWith("Exception")));
+			Assert.DoesNotContain(StandIn.logs.Skip(logged), l => l.StartsWith("Exception"));
 		}
 
 		[Theory]
