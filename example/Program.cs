@@ -54,9 +54,9 @@ namespace SyvoNo.Triglav.Example
 				}
 				else
 				{
-					// No free slot to tap: go on as that button would (LoadSceneController.doNewGame), to try the name.
-					Say("Load: no free slot; to NewGame the way the free slot's button goes (LoadSceneController.doNewGame)");
-					LoadSceneController.instance.doNewGame();
+					// No free slot to tap: another slot comes only with the slot purchase (the store declines it).
+					Say("Load: no free slot; a new character needs the character slot purchase. No character was made.");
+					return 1;
 				}
 
 				// NewGame: choose the class, enter the name, OK.
