@@ -401,15 +401,15 @@ namespace SyvoNo.Triglav
       PlayerPrefs.DeleteKey(characterSummarysKey);
     }
 
-    public static bool removeCharacter(string id)
+    public static bool removeCharacter(string name)
     {
       bool result = false;
       
       if (_characterSummarys != null &&
-          _characterSummarys.characters.ContainsKey(id) &&
-          removeCharacterData(_characterSummarys.characters[id].id))
+          _characterSummarys.characters.ContainsKey(name) &&
+          removeCharacterData(_characterSummarys.characters[name].id))
       {
-        _characterSummarys.characters.Remove(id);
+        _characterSummarys.characters.Remove(name);
         saveCharactersSummury();
         result = true;
         PlayerPrefs.Save();
