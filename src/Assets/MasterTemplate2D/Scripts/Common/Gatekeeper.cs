@@ -549,9 +549,9 @@ namespace SyvoNo.Triglav
       if (cts != null && cts.characters != null)
       {
         var bitArray = new System.Collections.BitArray(FlagController.flags.Length);
-        var str8 = new string[8];
+        var flagData = new string[8];
         var aryLen = cts.characters.Count;
-        var str10 = new string[aryLen];
+        var lastUpdateVersions = new string[aryLen];
         var patchedList = new List<string>();
         var patched = loadPatched();
 
@@ -562,19 +562,19 @@ namespace SyvoNo.Triglav
             var cm = 0;
             foreach (var characterSummary in cts.characters.Values)
             {
-              if (str10[cm] == null)
+              if (lastUpdateVersions[cm] == null)
               {
-                str10[cm] = characterSummary.lastUpdateDataVersion;
+                lastUpdateVersions[cm] = characterSummary.lastUpdateDataVersion;
               }
 
-              if (CommonHelper.compareVersionNumber(patchList[l].version, str10[cm]) > 0)
+              if (CommonHelper.compareVersionNumber(patchList[l].version, lastUpdateVersions[cm]) > 0)
               {
                 var characterSaveData = loadCharacterData(characterSummary.id);
                 FlagController.convertStrToBitArray(
                   characterSaveData.flagData, bitArray);
                 FlagController.SetFlags(bitArray, patchList[l].list);
-                FlagController.convertBitArrayToStr(bitArray, ref str8);
-                characterSaveData.flagData = str8;
+                FlagController.convertBitArrayToStr(bitArray, ref flagData);
+                characterSaveData.flagData = flagData;
                 saveCharacterData(characterSaveData, true);
               }
 
@@ -589,8 +589,8 @@ namespace SyvoNo.Triglav
         
         PlayerPrefs.Save();
         bitArray = null;
-        str8 = null;
-        str10 = null;
+        flagData = null;
+        lastUpdateVersions = null;
       }
     }
 
