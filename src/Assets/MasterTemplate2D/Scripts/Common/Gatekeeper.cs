@@ -728,7 +728,7 @@ namespace SyvoNo.Triglav
 
     public static float loadMasterVolume()
     {
-      return PlayerPrefs.GetFloat(masterVolumeSaveKey, 0.0f);
+      return PlayerPrefs.GetFloat(masterVolumeSaveKey, Universe.defaultMasterVolume);
     }
 
     public static void saveBGMVolume(float volume)
@@ -738,7 +738,7 @@ namespace SyvoNo.Triglav
 
     public static float loadBGMVolume()
     {
-      return PlayerPrefs.GetFloat(bgmVolumeSaveKey, -10.0f);
+      return PlayerPrefs.GetFloat(bgmVolumeSaveKey, Universe.defaultBGMVolume);
     }
 
     public static void saveSEVolume(float volume)
@@ -748,7 +748,7 @@ namespace SyvoNo.Triglav
 
     public static float loadSEVolume()
     {
-      return PlayerPrefs.GetFloat(seVolumeSaveKey, 0.0f);
+      return PlayerPrefs.GetFloat(seVolumeSaveKey, Universe.defaultSEVolume);
     }
 
     public static void saveGLVL(DateTime timestamp, DateTime VT, DateTime GT, int GR)
