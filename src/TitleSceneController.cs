@@ -54,9 +54,9 @@ namespace SyvoNo.Triglav
 
 		private void setMixerVolumes(float masterVolume, float bgmVolume, float seVolume)
 		{
-			audioMixer.SetFloat("MasterVolume", masterVolume);
-			audioMixer.SetFloat("BGMVolume", bgmVolume);
-			audioMixer.SetFloat("SEVolume", seVolume);
+			audioMixer.SetFloat(Universe.masterVolumeName, masterVolume);
+			audioMixer.SetFloat(Universe.bgmVolumeName, bgmVolume);
+			audioMixer.SetFloat(Universe.seVolumeName, seVolume);
 		}
 
 		public void doLoadScene()
