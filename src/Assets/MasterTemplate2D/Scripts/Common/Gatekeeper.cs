@@ -181,15 +181,13 @@ namespace SyvoNo.Triglav
         ++i;
       }
     
-      var sendSet = new DataTransferPacketDataSet(
+      return new DataTransferPacketDataSet(
         Application.version,
         patch,
         status,
         storageStrAry,
         characters
       );
-
-      return sendSet;
     }
 
     private static IEnumerator uploadSavedDatas(
