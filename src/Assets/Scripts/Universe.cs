@@ -252,8 +252,7 @@ namespace SyvoNo.Triglav
 
         public static Coroutine GlobalStartCoroutine ( System.Collections.IEnumerator routine )
         {
-            var univ = instance;
-            return univ.globalStartCoroutine ( routine );
+            return instance.globalStartCoroutine ( routine );
         }
 
         public Coroutine globalStartCoroutine ( System.Collections.IEnumerator routine )
