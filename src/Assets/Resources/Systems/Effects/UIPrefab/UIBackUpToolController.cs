@@ -112,10 +112,10 @@ namespace SyvoNo.Triglav
         /// <summary>
         /// インタラクションのブロックと解除をします。
         /// </summary>
-        /// <param name="isInteractable">true　＝　ブロック。 false　=  ブロック解除。</param>
-        void setInteractionBlocker(bool isInteractable)
+        /// <param name="isBlock">true　＝　ブロック。 false　=  ブロック解除。</param>
+        void setInteractionBlocker(bool isBlock)
         {
-            interactionBlocker.SetActive(isInteractable);
+            interactionBlocker.SetActive(isBlock);
         }
 
         void clearUploadInputFields()
