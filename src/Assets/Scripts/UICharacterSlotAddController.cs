@@ -24,7 +24,7 @@ namespace SyvoNo.Triglav
 		public UnityEngine.UI.Text responceText_cancel;
 		public UnityEngine.UI.Text responceText_failed;
 
-		private string resurrectionLocalizedPrice;
+		private string characterSlotLocalizedPrice;
 
 		private void Awake()
 		{
@@ -65,8 +65,8 @@ namespace SyvoNo.Triglav
 		private void setupAddCharacterSlotPrice()
 		{
 			bool isInitialized = IAP_Manager.instance.initialized && !IAP_Manager.instance.initFaild;
-			resurrectionLocalizedPrice = IAP_Manager.instance.getLocalizedPriceString("character_slot");
-			priceText.text = isInitialized == true ? resurrectionLocalizedPrice : selectOfflineText();
+			characterSlotLocalizedPrice = IAP_Manager.instance.getLocalizedPriceString("character_slot");
+			priceText.text = isInitialized == true ? characterSlotLocalizedPrice : selectOfflineText();
 			okButton.interactable = isInitialized;
 			if (!isInitialized) {
 				IAP_Manager.instance.retryInitializePurchasing();
