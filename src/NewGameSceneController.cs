@@ -220,7 +220,7 @@ namespace SyvoNo.Triglav
 
 		private void doCreateNewCharacter(string name)
 		{
-			var sum = new CharacterSummary(name, selectedPlayerClass, "floor01", 0, 0, 0, 0, 0, 0.0f);
+			var sum = new CharacterSummary(name, selectedPlayerClass, CharacterSaveData.defaultLastFloorName, CharacterSaveData.defaultEnterIndex, 0, 0, 0, 0, 0.0f);
 			Universe.currentCharacterSaveData = new CharacterSaveData(Application.version, sum.id, name, selectedPlayerClass);
 			Gatekeeper.saveCharacterSummary(sum);
 			Gatekeeper.saveCharacterData(Universe.currentCharacterSaveData);
