@@ -114,7 +114,7 @@ namespace SyvoNo.Triglav
 				}
 			}
 
-			addCharacterSlotButton.gameObject.SetActive(slotCount < 3);
+			addCharacterSlotButton.gameObject.SetActive(slotCount < UserCommonStatus.CharacterSlotMax);
 		}
 
 		private GameObject setCharacterPrefab(Universe.PlayerClass playerClass, Transform parent, bool isRIP)
