@@ -213,7 +213,7 @@ namespace SyvoNo.Triglav
         {
             get
             {
-                if ( SystemRoot.state > 0 && !FloorController.isLoading && !isAffiliate )
+                if ( SystemRoot.state > SystemRoot.State.NotStarted && !FloorController.isLoading && !isAffiliate )
                 {
                     return true;
                 }
