@@ -154,13 +154,13 @@ namespace SyvoNo.Triglav
 
         private static void loadCommonUserData()
         {
-            UserCommonStatus UserCommonStatus = Gatekeeper.loadUserCommonStatus();
+            UserCommonStatus userCommonStatus = Gatekeeper.loadUserCommonStatus();
 
-            characterSlotCount = new EncedLong(UserCommonStatus.characterSlotCount);
-            storageSlotCount = new EncedLong(UserCommonStatus.storageSlotCount);
-            gem = new EncedLong(UserCommonStatus.gemCount);
+            characterSlotCount = new EncedLong(userCommonStatus.characterSlotCount);
+            storageSlotCount = new EncedLong(userCommonStatus.storageSlotCount);
+            gem = new EncedLong(userCommonStatus.gemCount);
 
-            UserCommonStatus = null;
+            userCommonStatus = null;
         }
 
         public static int getCharacterSlotCount()
