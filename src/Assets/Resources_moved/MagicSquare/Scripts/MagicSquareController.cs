@@ -61,7 +61,7 @@ namespace SyvoNo.Triglav {
       bool isSuccess = false;
       var prefab = getDiskPrefab (diskNumber);
       if (prefab != null) {
-        var diskInst = Instantiate (prefab, numberSpaces [spaceNum]) as GameObject;
+        var diskInst = Instantiate (prefab, numberSpaces [spaceNum]);
         if (diskSE != null) {
           StartCoroutine (CommonHelper.audioSEPlayOneShot (diskSE, diskInst.transform));
         }
