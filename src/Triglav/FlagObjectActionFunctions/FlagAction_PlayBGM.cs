@@ -28,8 +28,8 @@ namespace SyvoNo.Triglav
 					doPlayBGM();
 				else if( selectedIndex >= 0 && audioClipData[ selectedIndex ].source )
 				{
-					var duration = AudioFader.fadeoutCheck( audioClipData[ selectedIndex ].source.transform );
-					if( duration )
+					var isFadingOut = AudioFader.fadeoutCheck( audioClipData[ selectedIndex ].source.transform );
+					if( isFadingOut )
 						doPlayBGM();
 				}
 			}
