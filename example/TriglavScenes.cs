@@ -214,9 +214,9 @@ namespace SyvoNo.Triglav.Example
 			return cac;
 		}
 
-		static SpriteAnimation.SpriteAnimationDataSetb Frame(Sprite sprite, bool isKey)
+		static SpriteAnimation.SpriteAnimationDataSet Frame(Sprite sprite, bool isKey)
 		{
-			return new SpriteAnimation.SpriteAnimationDataSetb { sprite = sprite, isKey = isKey };
+			return new SpriteAnimation.SpriteAnimationDataSet { sprite = sprite, isKey = isKey };
 		}
 
 		// ---- placeholder art and data

@@ -217,7 +217,7 @@ namespace SyvoNo.Triglav.Tests
 			var anim = On<SpriteAnimation>(s =>
 			{
 				s.gameObject.AddComponent<SpriteRenderer>();
-				var frame = new SpriteAnimation.SpriteAnimationDataSetb { sprite = BlankSprite("frame") };
+				var frame = new SpriteAnimation.SpriteAnimationDataSet { sprite = BlankSprite("frame") };
 				s.spriteList = new[] { frame, frame };
 				s.commonFrameTime = 0.1f;
 				s.isPause = true;

@@ -7,7 +7,7 @@ namespace SyvoNo.Triglav
     public partial class SpriteAnimation : MonoBehaviour
     {
         [Serializable]
-        public class SpriteAnimationDataSetb
+        public class SpriteAnimationDataSet
         {
             public Sprite sprite;
 
@@ -65,7 +65,7 @@ namespace SyvoNo.Triglav
         /// </summary>
         public float totalTime;
 
-        public SpriteAnimationDataSetb[] spriteList;
+        public SpriteAnimationDataSet[] spriteList;
 
         private Image image = null;
         private SpriteRenderer spriteRenderer = null;
@@ -215,7 +215,7 @@ namespace SyvoNo.Triglav
             {
                 if( Time.time >= this.currentEndTime )
                 {
-                    SpriteAnimationDataSetb dataSet = this.spriteList[this.nextIndex];
+                    SpriteAnimationDataSet dataSet = this.spriteList[this.nextIndex];
                     if( dataSet == null )
                     {
                         return;
@@ -286,7 +286,7 @@ namespace SyvoNo.Triglav
             }
         }
 
-        private void changeSprite(Image target, SpriteAnimationDataSetb dataSet, Color color)
+        private void changeSprite(Image target, SpriteAnimationDataSet dataSet, Color color)
         {
             this.changeSprite(
                 target, dataSet.sprite,
@@ -359,12 +359,12 @@ namespace SyvoNo.Triglav
         /// </summary>
         /// <param name="dataSet">フレーム情報</param>
         /// <returns>表示時間</returns>
-        private float getFrameTime(SpriteAnimationDataSetb dataSet)
+        private float getFrameTime(SpriteAnimationDataSet dataSet)
         {
             return dataSet.isUseCustomTime ? dataSet.time : this.commonFrameTime;
         }
 
-        private float mathFrameTime(SpriteAnimationDataSetb dataSet)
+        private float mathFrameTime(SpriteAnimationDataSet dataSet)
         {
             return this.getFrameTime(dataSet) * this.speed;
         }
@@ -468,7 +468,7 @@ namespace SyvoNo.Triglav
         {
             int count = 0;
 
-            foreach( SpriteAnimationDataSetb dataSet in spriteList )
+            foreach( SpriteAnimationDataSet dataSet in spriteList )
             {
                 if( dataSet.isKey )
                 {
