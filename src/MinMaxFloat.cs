@@ -13,7 +13,7 @@ namespace SyvoNo.Triglav{
 		
 		public float randomValue{
 			get{
-				return (float)Random.Range (min, max);
+				return Random.Range (min, max);
 			}
 		}
 		
