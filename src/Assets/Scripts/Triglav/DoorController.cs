@@ -637,7 +637,7 @@ namespace SyvoNo.Triglav {
 				if (PlayerController.instance != null) {
 					vec = (PlayerController.instance.transform.position - transform.position).normalized;
 				}
-				float radian = 360f / missiles.Length;
+				float degrees = 360f / missiles.Length;
 				for (int i = 0; i < missiles.Length; i++) {
 					if (missiles[i] != null) {
 						missiles[i].transform.SetParent (transform.parent);
@@ -647,7 +647,7 @@ namespace SyvoNo.Triglav {
 						Rigidbody2D rig = missiles[i].GetComponent<Rigidbody2D>();
 						rig.mass = UnityEngine.Random.Range (massMin, massMax);
 						rig.AddForce (vec * UnityEngine.Random.Range (launchForceMin, launchForceMax), ForceMode2D.Impulse);
-						vec = Mathfx.Rotate (vec, radian);
+						vec = Mathfx.Rotate (vec, degrees);
 					}
 				}
 			}
