@@ -334,8 +334,8 @@ namespace SyvoNo.Triglav {
 				doHitEffect ();
 				PlayerController param = target.GetComponent<PlayerController> ();
 				if (isUseOwnerStats && ownerStats != null) {
-					long dmg;
-					Judgement.Judge (ownerStats, param.stats, false, false, out dmg);
+					long exp;
+					Judgement.Judge (ownerStats, param.stats, false, false, out exp);
 				} else {
 					Judgement.Judge (param.stats, damageSet);
 				}
@@ -584,8 +584,8 @@ namespace SyvoNo.Triglav {
 			doHitEffect ();
 			PlayerController param = target.GetComponent<PlayerController> ();
 			if (isUseOwnerStats && ownerStats != null) {
-				long dmg;
-				Judgement.Judge (ownerStats, param.stats, false, false, out dmg);
+				long exp;
+				Judgement.Judge (ownerStats, param.stats, false, false, out exp);
 			} else {
 				Judgement.Judge (param.stats, damageSet);
 			}
