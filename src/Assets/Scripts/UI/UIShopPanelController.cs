@@ -106,7 +106,7 @@ namespace SyvoNo.Triglav
         {
             var shopItem = shopItems[index];
             var itemStats = ItemLiblary.instance.items[shopItem.itemID].getItemStats(PlayerController.instance.playerClass);
-            var row = Instantiate(itemRowTemp, listContent, false) as GameObject;
+            var row = Instantiate(itemRowTemp, listContent, false);
             row.SetActive(true);
 
             var texts = row.GetComponentsInChildren<Text>();

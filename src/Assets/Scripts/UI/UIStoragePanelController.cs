@@ -97,7 +97,7 @@ namespace SyvoNo.Triglav
         {
             var storageItem = storageItems[index];
             var itemStats = ItemLiblary.instance.items[storageItem.itemID].getItemStats(PlayerController.instance.playerClass);
-            var row = Instantiate(itemRowTemp, listContent, false) as GameObject;
+            var row = Instantiate(itemRowTemp, listContent, false);
             row.SetActive(true);
 
             ItemLiblary.setItemDispName(row.GetComponentInChildren<Text>(), itemStats);

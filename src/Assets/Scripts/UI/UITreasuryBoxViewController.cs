@@ -177,7 +177,7 @@ namespace SyvoNo.Triglav
 
         private void doGoldPopup(int gold)
         {
-            GameObject goldTemp = (GameObject)Instantiate(goldPopupTemp);
+            GameObject goldTemp = Instantiate(goldPopupTemp);
             goldTemp.transform.SetParent(this.transform.parent, false);
 
             Text goldText = goldTemp.GetComponentInChildren<Text>();

@@ -488,7 +488,7 @@ public class CommonHelper : UnityEngine.Object {
 				if(owner != null)
 				{
 					GameObject se = hLoad.asset as GameObject;
-					se = Object.Instantiate(se, owner, false) as GameObject;
+					se = Object.Instantiate(se, owner, false);
 					se.transform.SetParent(owner.parent);
 					
 					AudioSource SE = se.GetComponent<AudioSource>();
@@ -552,20 +552,20 @@ public class CommonHelper : UnityEngine.Object {
 	{
 		GameObject ret = null;
 		if(isRIP){
-			ret = Object.Instantiate(RIPPrefab, parent) as GameObject;
+			ret = Object.Instantiate(RIPPrefab, parent);
 			ret.name = "RIPPreview";
 		}else{
 			switch(playerClass){
 				case Universe.PlayerClass.Sword:
-					ret = Object.Instantiate(swordCharacterPrefabs, parent) as GameObject;
+					ret = Object.Instantiate(swordCharacterPrefabs, parent);
 					ret.name = "SwordMasterPreview";
 					break;
 				case Universe.PlayerClass.Axe:
-					ret = Object.Instantiate(axeCharacterPrefabs, parent) as GameObject;
+					ret = Object.Instantiate(axeCharacterPrefabs, parent);
 					ret.name = "AxeMasterPreview";
 					break;
 				case Universe.PlayerClass.Dagger:
-					ret = Object.Instantiate(daggerCharacterPrefabs, parent) as GameObject;
+					ret = Object.Instantiate(daggerCharacterPrefabs, parent);
 					ret.name = "DaggerMasterPreview";
 					break;
 			}
