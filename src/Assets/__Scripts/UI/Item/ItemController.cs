@@ -390,10 +390,10 @@ namespace SyvoNo.Triglav {
                 if (itemStats.speed_expOn != 0) { hSpeedBasedOnExpAdd = pc.stats.speed.addBasedOnExpAdd(itemStats.speed_expOn * CommonStats.dTriglavSpeed, Mathf.RoundToInt(itemStats.speed_expOn_expMax / CommonStats.dTriglavSpeed)); }
                 if (itemStats.speed_killOn != 0) { hSpeedBasedOnKillAdd = pc.stats.speed.addBasedOnKillAdd(itemStats.speed_killOn * CommonStats.dTriglavSpeed, Mathf.RoundToInt(itemStats.speed_killOn_killMax / CommonStats.dTriglavSpeed)); }
                 //special
-                if (itemStats.special > 0) { hSpecialAdd = pc.stats.special.addBaseAdd(Mathf.Round(itemStats.special * 0.0416f)); }
-                if (itemStats.special < 0) { hSpecialReduce = pc.stats.special.addBaseReduce(-Mathf.Round(itemStats.special * 0.0416f)); }
-                if (itemStats.special_expOn != 0) { hSpecialBasedOnExpAdd = pc.stats.special.addBasedOnExpAdd(Mathf.Round(itemStats.special_expOn * 0.0416f), itemStats.special_expOn_expMax); }
-                if (itemStats.special_killOn != 0) { hSpecialBasedOnKillAdd = pc.stats.special.addBasedOnKillAdd(Mathf.Round(itemStats.special_killOn * 0.0416f), itemStats.special_killOn_killMax); }
+                if (itemStats.special > 0) { hSpecialAdd = pc.stats.special.addBaseAdd(Mathf.Round(itemStats.special * PlayerController.special_originalSamplingTime)); }
+                if (itemStats.special < 0) { hSpecialReduce = pc.stats.special.addBaseReduce(-Mathf.Round(itemStats.special * PlayerController.special_originalSamplingTime)); }
+                if (itemStats.special_expOn != 0) { hSpecialBasedOnExpAdd = pc.stats.special.addBasedOnExpAdd(Mathf.Round(itemStats.special_expOn * PlayerController.special_originalSamplingTime), itemStats.special_expOn_expMax); }
+                if (itemStats.special_killOn != 0) { hSpecialBasedOnKillAdd = pc.stats.special.addBasedOnKillAdd(Mathf.Round(itemStats.special_killOn * PlayerController.special_originalSamplingTime), itemStats.special_killOn_killMax); }
                 //leech
                 if (itemStats.leech > 0) { hLeechAdd = pc.stats.leech.addBaseAdd(itemStats.leech); }
                 if (itemStats.leech < 0) { hLeechReduce = pc.stats.leech.addBaseReduce(-itemStats.leech); }
