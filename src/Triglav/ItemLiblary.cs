@@ -222,12 +222,11 @@ namespace SyvoNo.Triglav
 
         public static string toJson(Dictionary<string, ItemStatsDataSetClassSet> items)
         {
-            var json = JsonConvert.SerializeObject(
+            return JsonConvert.SerializeObject(
                 items,
                 Formatting.Indented,
                 new JsonConverter[] { new StringEnumConverter() }
                 );
-            return json;
         }
 
      
