@@ -90,7 +90,7 @@ namespace SyvoNo.Triglav
         private Dictionary<int, TouchDataSet> touchLives = new Dictionary<int, TouchDataSet>();
         private GameObject lastUnselectRequestTarget = null;
         private Coroutine hAddSelector = null;
-        private System.WeakReference _selector_wwake = null;
+        private System.WeakReference _selector_weak = null;
         private TreasuryBoxController selectedTreasuryBoxCtrl = null;
         private RectTransform toMarker = null;
         private bool isSpecialAttacking = false;
@@ -807,7 +807,7 @@ namespace SyvoNo.Triglav
         /// <returns></returns>
         private IEnumerator addSelector()
         {
-            if(_selector_wwake == null)
+            if(_selector_weak == null)
             {
                 //IDが初期化されていなければ作る（リソースロードが必要）
                 var hLoad = startLoadSelector();
@@ -815,9 +815,9 @@ namespace SyvoNo.Triglav
                 {
                     yield return null;
                 }
-                _selector_wwake = new System.WeakReference(hLoad.asset);
+                _selector_weak = new System.WeakReference(hLoad.asset);
             }
-            else if (_selector_wwake.Target == null)
+            else if (_selector_weak.Target == null)
             {
                 //もしWeakReferenceが開放されていたら再度ロード
                 var hLoad = startLoadSelector();
@@ -825,13 +825,13 @@ namespace SyvoNo.Triglav
                 {
                     yield return null;
                 }
-                _selector_wwake.Target = hLoad.asset;
+                _selector_weak.Target = hLoad.asset;
             }
             hAddSelector = null;
             if (target != null)
             {
                 //ターゲットが存在する限り、セレクターを生成
-                charactorSelectorInst = Instantiate(_selector_wwake.Target as GameObject);
+                charactorSelectorInst = Instantiate(_selector_weak.Target as GameObject);
                 charactorSelectorInst.transform.SetParent(target.transform, false);
             }
         }
