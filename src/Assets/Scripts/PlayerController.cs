@@ -445,11 +445,9 @@ namespace SyvoNo.Triglav
         private void setInventory(string[] itemNames, bool[] equiped, bool[] locks)
         {
             //ロードして格納
-            bool tmpb;
             for (int i = 0; i < UIInventoryController.instance.slotItems.Length; i++)
             {
-                tmpb = (initialized ? true : !ItemLiblary.checkNosave(itemNames[i], playerClass));
-                if (tmpb)
+                if (initialized ? true : !ItemLiblary.checkNosave(itemNames[i], playerClass))
                 {
                     var itemCtrl = UIInventoryController.instance.slotItems[i];
                     itemCtrl.load(itemNames[i], equiped[i], locks[i]);
@@ -731,8 +729,7 @@ namespace SyvoNo.Triglav
             int mask = CommonHelper.getCharacterLayerMask(0);
             mask = CommonHelper.getTreasuryBoxLayerMask(mask);
             mask = CommonHelper.getUILayerMask(mask);
-            var rc = Physics2D.OverlapCircleAll(stagePos, characterSelectFingerRadius, mask);
-            return rc;
+            return Physics2D.OverlapCircleAll(stagePos, characterSelectFingerRadius, mask);
         }
         /// <summary>
         /// touch_chara_selected
