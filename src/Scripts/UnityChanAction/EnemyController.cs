@@ -665,7 +665,7 @@ namespace SyvoNo.Triglav
 					doVitalityCharge(healTarget.stats, healPower);
 					if(healEffect != null && healEffectInstance == null)
 					{
-						healEffectInstance = Instantiate(healEffect, healTarget.transform) as GameObject;
+						healEffectInstance = Instantiate(healEffect, healTarget.transform);
 					}
 				}
 				else
@@ -1221,7 +1221,7 @@ namespace SyvoNo.Triglav
 					}
 					isLifeBarLoading = false;
 					GameObject barSet = rr.asset as GameObject;
-					barSet = Instantiate(barSet) as GameObject;
+					barSet = Instantiate(barSet);
 					barSet.name = "LifeBar";
 					barSet.transform.SetParent(transform);
 					lifeBar = barSet.GetComponent<BarGaugeController>();
@@ -1390,7 +1390,7 @@ namespace SyvoNo.Triglav
 
 		void doFireMissile(GameObject target)
 		{
-			GameObject go = Instantiate(missilePrefab,transform,false) as GameObject;
+			GameObject go = Instantiate(missilePrefab,transform,false);
 			go.transform.SetParent(transform.parent);
 			MissileController mc = go.GetComponent<MissileController>();
 			if(mc != null)
@@ -1692,7 +1692,7 @@ namespace SyvoNo.Triglav
 		{
 			attackVibratoProc();
 			
-			GameObject go = Instantiate(minePrefab,transform.parent) as GameObject;
+			GameObject go = Instantiate(minePrefab,transform.parent);
 			go.transform.position = pos;
 			MineController mc = go.GetComponent<MineController>();
 			mc.ownerStats = stats;

@@ -15,7 +15,7 @@ namespace SyvoNo.Triglav {
 		// 宝箱を置く (敵のドロップなど)
 		public static TreasuryBoxController doInstantiate(string itemID, Transform at) {
 			var prefab = Resources.Load<GameObject>(prefabPath);
-			var inst = Instantiate(prefab, at.position, Quaternion.identity, at.parent) as GameObject;
+			var inst = Instantiate(prefab, at.position, Quaternion.identity, at.parent);
 			var box = inst.GetComponent<TreasuryBoxController>();
 			box.itemID = itemID;
 			return box;
