@@ -62,7 +62,7 @@ namespace SyvoNo.Triglav
             if( transform.position != oldPosition )
             {
                 CharacterAnimationController anim = GetComponent<CharacterAnimationController>();
-                int dir = Mathfx.VectorToDir4((transform.position - oldPosition).normalized, 3);
+                int dir = Mathfx.VectorToDir4((transform.position - oldPosition).normalized, (int)CharacterAnimationController.DirectionState.Right);
                 anim.directionState = (CharacterAnimationController.DirectionState)System.Enum.ToObject(typeof(CharacterAnimationController.DirectionState), dir);
 
 
