@@ -451,8 +451,8 @@ namespace SyvoNo.Triglav
 
 		private bool checkAroundMob(float radius)
 		{
-			int layer = CommonHelper.getCharacterLayerMask();
-			Collider2D[] hit = Physics2D.OverlapCircleAll((Vector2)transform.position, radius, layer);
+			int mask = CommonHelper.getCharacterLayerMask();
+			Collider2D[] hit = Physics2D.OverlapCircleAll((Vector2)transform.position, radius, mask);
 			bool result = false;
 			foreach(Collider2D hit2d in hit)
 			{
