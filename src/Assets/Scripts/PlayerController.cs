@@ -90,7 +90,7 @@ namespace SyvoNo.Triglav
         private Dictionary<int, TouchDataSet> touchLives = new Dictionary<int, TouchDataSet>();
         private GameObject lastUnselectRequestTarget = null;
         private Coroutine hAddSelector = null;
-        private System.WeakReference _selector_wwake = null;
+        private System.WeakReference _selector_weak = null;
         private TreasuryBoxController selectedTreasuryBoxCtrl = null;
         private RectTransform toMarker = null;
         private bool isSpecialAttacking = false;
@@ -445,11 +445,9 @@ namespace SyvoNo.Triglav
         private void setInventory(string[] itemNames, bool[] equiped, bool[] locks)
         {
             //ロードして格納
-            bool tmpb;
             for (int i = 0; i < UIInventoryController.instance.slotItems.Length; i++)
             {
-                tmpb = (initialized ? true : !ItemLiblary.checkNosave(itemNames[i], playerClass));
-                if (tmpb)
+                if (initialized ? true : !ItemLiblary.checkNosave(itemNames[i], playerClass))
                 {
                     var itemCtrl = UIInventoryController.instance.slotItems[i];
                     itemCtrl.load(itemNames[i], equiped[i], locks[i]);
@@ -731,8 +729,7 @@ namespace SyvoNo.Triglav
             int mask = CommonHelper.getCharacterLayerMask(0);
             mask = CommonHelper.getTreasuryBoxLayerMask(mask);
             mask = CommonHelper.getUILayerMask(mask);
-            var rc = Physics2D.OverlapCircleAll(stagePos, characterSelectFingerRadius, mask);
-            return rc;
+            return Physics2D.OverlapCircleAll(stagePos, characterSelectFingerRadius, mask);
         }
         /// <summary>
         /// touch_chara_selected
@@ -807,7 +804,7 @@ namespace SyvoNo.Triglav
         /// <returns></returns>
         private IEnumerator addSelector()
         {
-            if(_selector_wwake == null)
+            if(_selector_weak == null)
             {
                 //IDが初期化されていなければ作る（リソースロードが必要）
                 var hLoad = startLoadSelector();
@@ -815,9 +812,9 @@ namespace SyvoNo.Triglav
                 {
                     yield return null;
                 }
-                _selector_wwake = new System.WeakReference(hLoad.asset);
+                _selector_weak = new System.WeakReference(hLoad.asset);
             }
-            else if (_selector_wwake.Target == null)
+            else if (_selector_weak.Target == null)
             {
                 //もしWeakReferenceが開放されていたら再度ロード
                 var hLoad = startLoadSelector();
@@ -825,13 +822,13 @@ namespace SyvoNo.Triglav
                 {
                     yield return null;
                 }
-                _selector_wwake.Target = hLoad.asset;
+                _selector_weak.Target = hLoad.asset;
             }
             hAddSelector = null;
             if (target != null)
             {
                 //ターゲットが存在する限り、セレクターを生成
-                charactorSelectorInst = Instantiate(_selector_wwake.Target as GameObject);
+                charactorSelectorInst = Instantiate(_selector_weak.Target as GameObject);
                 charactorSelectorInst.transform.SetParent(target.transform, false);
             }
         }
