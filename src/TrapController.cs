@@ -50,8 +50,8 @@ namespace SyvoNo.Triglav
         {
             if( collision.gameObject.layer == LayerMask.NameToLayer("Player") )
             {
-                long damage;
-                Judgement.Judge(this.stats, PlayerController.instance.stats, false, out damage);
+                long exp;
+                Judgement.Judge(this.stats, PlayerController.instance.stats, false, out exp);
             }
         }
 

@@ -869,8 +869,8 @@ namespace SyvoNo.Triglav
 					CommonStats target = CommonHelper.getCommonStats(_target);
 					if(target != null)
 					{
-						long damage;
-						Judgement.Judge(stats,target,true,out damage);
+						long exp;
+						Judgement.Judge(stats,target,true,out exp);
 					}
 				}
 			}
@@ -1030,8 +1030,8 @@ namespace SyvoNo.Triglav
 					CommonStats target = CommonHelper.getCommonStats(_target);
 					if(target != null)
 					{
-						long damage;
-						Judgement.Judge(stats,target,false,false,out damage);
+						long exp;
+						Judgement.Judge(stats,target,false,false,out exp);
 					}
 				}
 				dashAttackNextTickTime = Time.time + dashAttackTickTime;
@@ -1346,8 +1346,8 @@ namespace SyvoNo.Triglav
 								{
 									doPlayAttackSound();
 									
-									long damage;
-									Judgement.Judge(stats,targetCS,false,out damage);
+									long exp;
+									Judgement.Judge(stats,targetCS,false,out exp);
 								}
 								else
 								{
